@@ -1,0 +1,8 @@
+using System.Collections.Concurrent;
+using System.Linq.Expressions;
+using System.Net.NetworkInformation;
+using UnityEngine;
+
+namespace VH
+{
+}

@@ -161,4 +161,19 @@ namespace VH
         public float[] alphaValues;
         public int faceColorMode = 1;
     }
+
+    [Serializable]
+    public class Dual<T>
+    {
+        public T main;
+        public T top;
+    }
+
+    public static class AppDefaults
+    {
+        public static Dual<string> LastWinTitles => new Dual<string> { main = "", top = "" };
+    }
+
+    [Serializable]
+    public class SaveSpaceData { }
 }

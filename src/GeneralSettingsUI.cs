@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Valve.VR.Extensions;
 using Valve.VR;
 
 namespace VH

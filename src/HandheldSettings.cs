@@ -434,7 +434,7 @@ namespace VH
 			var _type = (SimGamepadType)type;
 
 			// If _type is "Default", use settingsData.defaultGamepad
-			gamepadLayout = _type == SimGamepadType.Default
+			gamepadLayout = _type == SimGamepadType.NoneOrDefault
 				? (SimGamepadType)settingsData.defaultGamepad
 				: _type;
 
@@ -660,7 +660,7 @@ namespace VH
 		{
 			// Only gamepad bindings are renamed to the selected layout's labels; keyboard and
 			// mouse names are shown as they are.
-			if (inputSim.GetButtonType(vrConInputId, vrConInputSet) == (byte)ButtonType.Gamepad) ConvertGamepadInputName(ref simInputName);
+			if (inputSim.GetButtonType(vrConInputId, vrConInputSet) == (byte)SimInputType.Gamepad) ConvertGamepadInputName(ref simInputName);
 
 			UpdateStrings(vrConInputId, vrConInputSet, simInputName);
 		}

@@ -42,7 +42,7 @@ namespace VH
 				return;
             }
 
-			if (InputSimulator.ConnectedGamepadType != SupportedGamepadType.None)
+			if (InputSimulator.ConnectedGamepadType != SimGamepadType.NoneOrDefault)
 			{
 				SetActiveInputMode(InputMode.Virtual);
 			}

@@ -627,7 +627,7 @@ namespace VH
             {
                 // Only inputs bound as Analog in the active set contribute. Every other type is
                 // handled through the press and release events instead.
-                if (vrControllers[vrConId].inputTypes[usingSet, input] != (byte)InputType.Analog) { continue; }
+                if (vrControllers[vrConId].inputTypes[usingSet, input] != (byte)SimInputType.AnalogAxis) { continue; }
 
                 float val = 0;
                 switch ((VRConInput)input)
@@ -1166,13 +1166,15 @@ namespace VH
             var it = vrControllers[controllerBeingBinded].inputTypes[setBeingBinded, inputBeingBinded];
             switch (it)
             {
-                case (byte)InputType.Unbind:
+                case (byte)SimInputType.Unbound:
                     CurrentBindingText.text = "Unbinded";
                     break;
-                case (byte)InputType.Keyboard:
+                case (byte)SimInputType.Keyboard:
+                case (byte)SimInputType.MouseButton4:
+                case (byte)SimInputType.MouseButton5:
                     CurrentBindingText.text = vrControllers[controllerBeingBinded].bindedInputNames[setBeingBinded, inputBeingBinded];
                     break;
-                case (byte)InputType.Gamepad:
+                case (byte)SimInputType.Gamepad:
                     xboxInputs.TryGetValue(vrControllers[controllerBeingBinded].inputSubtypes[setBeingBinded, inputBeingBinded], out Xbox360Button xbtn);
                     ds4Inputs.TryGetValue(vrControllers[controllerBeingBinded].inputSubtypes[setBeingBinded, inputBeingBinded], out DualShock4Button ds4btn);
                     if (ds4btn == DualShock4SpecialButton.Touchpad)
@@ -1184,22 +1186,22 @@ namespace VH
                         CurrentBindingText.text = string.Format("Xbox: {0}\nDS4: {1}", xbtn, ds4btn);
                     }
                     break;
-                case (byte)InputType.MouseLeft:
+                case (byte)SimInputType.MouseLeftClick:
                     CurrentBindingText.text = "Left Click";
                     break;
-                case (byte)InputType.MouseRight:
+                case (byte)SimInputType.MouseRightClick:
                     CurrentBindingText.text = "Right Click";
                     break;
-                case (byte)InputType.MouseMiddle:
+                case (byte)SimInputType.MouseMiddleClick:
                     CurrentBindingText.text = "Middle Click";
                     break;
-                case (byte)InputType.ScrollUp:
+                case (byte)SimInputType.MouseScrollUp:
                     CurrentBindingText.text = string.Format("Scroll Up [{0:N0}]", ModifierValue(controllerBeingBinded, setBeingBinded, inputBeingBinded));
                     break;
-                case (byte)InputType.ScrollDown:
+                case (byte)SimInputType.MouseScrollDown:
                     CurrentBindingText.text = string.Format("Scroll Down [{0:N0}]", ModifierValue(controllerBeingBinded, setBeingBinded, inputBeingBinded));
                     break;
-                case (byte)InputType.Dpad:
+                case (byte)SimInputType.GamepadDPadDirection:
                     switch (vrControllers[controllerBeingBinded].inputSubtypes[setBeingBinded, inputBeingBinded])
                     {
                         case 12:
@@ -1219,16 +1221,16 @@ namespace VH
                             break;
                     }
                     break;
-                case (byte)InputType.ScrollLeft:
+                case (byte)SimInputType.MouseScrollLeft:
                     CurrentBindingText.text = string.Format("Scroll Left [{0:N0}]", ModifierValue(controllerBeingBinded, setBeingBinded, inputBeingBinded));
                     break;
-                case (byte)InputType.ScrollRight:
+                case (byte)SimInputType.MouseScrollRight:
                     CurrentBindingText.text = string.Format("Scroll Right [{0:N0}]", ModifierValue(controllerBeingBinded, setBeingBinded, inputBeingBinded));
                     break;
-                case (byte)InputType.AltSet:
+                case (byte)SimInputType.UseAltBindings:
                     CurrentBindingText.text = "AltSet";
                     break;
-                case (byte)InputType.Analog:
+                case (byte)SimInputType.AnalogAxis:
                     CurrentBindingText.text = string.Format("{0} ({1:N2})", vrControllers[controllerBeingBinded].bindedInputNames[setBeingBinded, inputBeingBinded],
                         vrControllers[controllerBeingBinded].inputModifiers[setBeingBinded, inputBeingBinded]);
                     break;
@@ -1698,7 +1700,7 @@ namespace VH
                     break;
             }
 
-            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, key, (byte)InputType.Keyboard, (int)vk, 0);
+            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, key, (byte)SimInputType.Keyboard, (int)vk, 0);
             ShowRebindConfirmText(RebindConfirmMsg.Rebound);
             SetCurrentBindingText();
         }
@@ -1734,7 +1736,7 @@ namespace VH
                 _ => -1
             };
 
-            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, button, (byte)InputType.Gamepad, subtype, 0);
+            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, button, (byte)SimInputType.Gamepad, subtype, 0);
             ShowRebindConfirmText(RebindConfirmMsg.Rebound);
             SetCurrentBindingText();
         }
@@ -1765,7 +1767,7 @@ namespace VH
                     break;
             }
 
-            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, button, (byte)InputType.Dpad, subtype, 0);
+            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, button, (byte)SimInputType.GamepadDPadDirection, subtype, 0);
             ShowRebindConfirmText(RebindConfirmMsg.Rebound);
             SetCurrentBindingText();
         }
@@ -1786,34 +1788,34 @@ namespace VH
             switch (button)
             {
                 case "LClick":
-                    inputType = (byte)InputType.MouseLeft;
+                    inputType = (byte)SimInputType.MouseLeftClick;
                     break;
                 case "RClick":
-                    inputType = (byte)InputType.MouseRight;
+                    inputType = (byte)SimInputType.MouseRightClick;
                     break;
                 case "MClick":
-                    inputType = (byte)InputType.MouseMiddle;
+                    inputType = (byte)SimInputType.MouseMiddleClick;
                     break;
                 case "MB4":
-                    inputType = (byte)InputType.MouseXButton1;
+                    inputType = (byte)SimInputType.MouseButton4;
                     break;
                 case "MB5":
-                    inputType = (byte)InputType.MouseXButton2;
+                    inputType = (byte)SimInputType.MouseButton5;
                     break;
                 case "ScrUp":
-                    inputType = (byte)InputType.ScrollUp;
+                    inputType = (byte)SimInputType.MouseScrollUp;
                     modifier = scrollValue;
                     break;
                 case "ScrDwn":
-                    inputType = (byte)InputType.ScrollDown;
+                    inputType = (byte)SimInputType.MouseScrollDown;
                     modifier = scrollValue;
                     break;
                 case "ScrLft":
-                    inputType = (byte)InputType.ScrollLeft;
+                    inputType = (byte)SimInputType.MouseScrollLeft;
                     modifier = scrollValue;
                     break;
                 case "ScrRgt":
-                    inputType = (byte)InputType.ScrollRight;
+                    inputType = (byte)SimInputType.MouseScrollRight;
                     modifier = scrollValue;
                     break;
             }
@@ -1837,7 +1839,7 @@ namespace VH
             byte inputType = 0;
             if (action == "useAlternateHold")
             {
-                inputType = (byte)InputType.AltSet;
+                inputType = (byte)SimInputType.UseAltBindings;
 
                 // since altset uses the "hold" interaction by default, both controller binding sets will always have the same value
                 // if user wants "swap" interaction, the behavior will be handled in actual button press/release event handling code
@@ -1866,7 +1868,7 @@ namespace VH
 
             analogAxisNames.TryGetValue(name, out var subtype);
 
-            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, name, (byte)InputType.Analog, subtype, modifierValue);
+            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, name, (byte)SimInputType.AnalogAxis, subtype, modifierValue);
             ShowRebindConfirmText(RebindConfirmMsg.Rebound);
             SetCurrentBindingText();
         }
@@ -1879,7 +1881,7 @@ namespace VH
                 return;
             }
 
-            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, name, (byte)InputType.AnalogScroll, 0, modifierValue);
+            vrControllers[controllerBeingBinded].SetBinding(setBeingBinded, inputBeingBinded, name, (byte)SimInputType.AnalogScroll, 0, modifierValue);
             ShowRebindConfirmText(RebindConfirmMsg.Rebound);
             SetCurrentBindingText();
         }
@@ -1989,12 +1991,12 @@ namespace VH
                 if (vrControllers[controller].bindedInputNames[set, input] != null)
                 {
                     isScrollBinding = vrControllers[controller].bindedInputNames[set, input].StartsWith("Scr")
-                        && vrControllers[controller].inputTypes[set, input] != (byte)InputType.Analog;
+                        && vrControllers[controller].inputTypes[set, input] != (byte)SimInputType.AnalogAxis;
                 }
                 var modifier = ModifierValue(controller, set, input);
                 // A modifier of 1 is the default and is not shown, so only changed analog scales
                 // get a "(0.50)" style suffix.
-                if (modifier != 1 && type == (byte)InputType.Analog && vrControllers[controller].inputModifiers[set, input] != 0)
+                if (modifier != 1 && type == (byte)SimInputType.AnalogAxis && vrControllers[controller].inputModifiers[set, input] != 0)
                 {
                     modifierText = string.Format("({0:N2})", modifier);
                 }
@@ -2003,12 +2005,12 @@ namespace VH
                     modifierText = string.Format("\n[{0:N0}]", modifier);
                 }
 
-                if (type == (byte)InputType.Analog)
+                if (type == (byte)SimInputType.AnalogAxis)
                 {
                     ConvertAxisName(ref name, ref modifierText);
                 }            
             }
-            else if (type == (byte)InputType.AltSet)
+            else if (type == (byte)SimInputType.UseAltBindings)
             {
                 modifierText = altSetSwapMode ? (altSetActive ? " (Back)" : " (Swap)") : " (Hold)";
             }
@@ -2164,10 +2166,10 @@ namespace VH
         {
             switch (type)
             {
-                case (byte)InputType.Keyboard:
+                case (byte)SimInputType.Keyboard:
                     isim.Keyboard.KeyUp((VirtualKeyCode)vrControllers[controller].inputSubtypes[set, input]);
                     break;
-                case (byte)InputType.Gamepad:
+                case (byte)SimInputType.Gamepad:
                     switch (ConnectedGamepadType)
                     {
                         case SimGamepadType.Xbox360:
@@ -2178,16 +2180,16 @@ namespace VH
                             break;
                     }
                     break;
-                case (byte)InputType.MouseLeft:
+                case (byte)SimInputType.MouseLeftClick:
                     isim.Mouse.LeftButtonUp();
                     break;
-                case (byte)InputType.MouseRight:
+                case (byte)SimInputType.MouseRightClick:
                     isim.Mouse.RightButtonUp();
                     break;
-                case (byte)InputType.MouseMiddle:
+                case (byte)SimInputType.MouseMiddleClick:
                     isim.Mouse.MiddleButtonUp();
                     break;
-                case (byte)InputType.Dpad:
+                case (byte)SimInputType.GamepadDPadDirection:
                     switch (ConnectedGamepadType)
                     {
                         case SimGamepadType.Xbox360:
@@ -2198,15 +2200,15 @@ namespace VH
                             break;
                     }
                     break;
-                case (byte)InputType.MouseXButton1:
+                case (byte)SimInputType.MouseButton4:
                     isim.Mouse.XButtonUp(1);
                     break;
-                case (byte)InputType.MouseXButton2:
+                case (byte)SimInputType.MouseButton5:
                     isim.Mouse.XButtonUp(2);
                     break;
                 // AltSet switches the set on release too. In hold mode this returns to set 0, and
                 // swap mode ignores releases.
-                case (byte)InputType.AltSet:
+                case (byte)SimInputType.UseAltBindings:
                     HandleUseAltBindings(false);
                     break;
             }
@@ -2216,13 +2218,13 @@ namespace VH
         {
             switch (type)
             {
-                case (byte)InputType.Keyboard:
+                case (byte)SimInputType.Keyboard:
                     isim.Keyboard.KeyDown((VirtualKeyCode)vrControllers[controller].inputSubtypes[set, input]);
                     // Gamepad presses while no virtual pad is connected connect one when
                     // auto-connect is on. That press itself is not forwarded; only later presses
                     // reach the pad.
                     break;
-                case (byte)InputType.Gamepad:
+                case (byte)SimInputType.Gamepad:
                     switch (ConnectedGamepadType)
                     {
                         case SimGamepadType.Xbox360:
@@ -2242,24 +2244,24 @@ namespace VH
                             break;
                     }
                     break;
-                case (byte)InputType.MouseLeft:
+                case (byte)SimInputType.MouseLeftClick:
                     isim.Mouse.LeftButtonDown();
                     break;
-                case (byte)InputType.MouseRight:
+                case (byte)SimInputType.MouseRightClick:
                     isim.Mouse.RightButtonDown();
                     break;
-                case (byte)InputType.MouseMiddle:
+                case (byte)SimInputType.MouseMiddleClick:
                     isim.Mouse.MiddleButtonDown();
                     break;
-                case (byte)InputType.ScrollUp:
+                case (byte)SimInputType.MouseScrollUp:
                     // The stored modifier is the scroll amount for each press, and it is truncated
                     // to int, so 2.7 scrolls 2. Scroll has no release action.
                     isim.Mouse.VerticalScroll((int)vrControllers[controller].inputModifiers[set, input]);
                     break;
-                case (byte)InputType.ScrollDown:
+                case (byte)SimInputType.MouseScrollDown:
                     isim.Mouse.VerticalScroll(-(int)vrControllers[controller].inputModifiers[set, input]);
                     break;
-                case (byte)InputType.Dpad:
+                case (byte)SimInputType.GamepadDPadDirection:
                     switch (ConnectedGamepadType)
                     {
                         case SimGamepadType.Xbox360:
@@ -2270,21 +2272,21 @@ namespace VH
                             break;
                     }
                     break;
-                case (byte)InputType.MouseXButton1:
+                case (byte)SimInputType.MouseButton4:
                     isim.Mouse.XButtonDown(1);
                     break;
-                case (byte)InputType.MouseXButton2:
+                case (byte)SimInputType.MouseButton5:
                     isim.Mouse.XButtonDown(2);
                     break;
-                case (byte)InputType.ScrollLeft:
+                case (byte)SimInputType.MouseScrollLeft:
                     // Left scroll is the negative horizontal direction and right scroll is the
                     // positive one.
                     isim.Mouse.HorizontalScroll(-(int)vrControllers[controller].inputModifiers[set, input]);
                     break;
-                case (byte)InputType.ScrollRight:
+                case (byte)SimInputType.MouseScrollRight:
                     isim.Mouse.HorizontalScroll((int)vrControllers[controller].inputModifiers[set, input]);
                     break;
-                case (byte)InputType.AltSet:
+                case (byte)SimInputType.UseAltBindings:
                     HandleUseAltBindings(true);
                     break;
             }
@@ -2593,7 +2595,7 @@ namespace VH
         {
             for (byte input = 0; input < inputsPerVRCon; input++)
             {
-                if (vrControllers[0].inputStates[input] && vrControllers[0].inputTypes[0, input] != (byte)InputType.AltSet)
+                if (vrControllers[0].inputStates[input] && vrControllers[0].inputTypes[0, input] != (byte)SimInputType.UseAltBindings)
                 {
                     HandleButtonResetState(input, 0, LeftHand);
                 }
@@ -2601,7 +2603,7 @@ namespace VH
 
             for (byte input = 0; input < inputsPerVRCon; input++)
             {
-                if (vrControllers[1].inputStates[input] && vrControllers[1].inputTypes[0, input] != (byte)InputType.AltSet)
+                if (vrControllers[1].inputStates[input] && vrControllers[1].inputTypes[0, input] != (byte)SimInputType.UseAltBindings)
                 {
                     HandleButtonResetState(input, 1, RightHand);
                 }
@@ -3109,62 +3111,62 @@ namespace VH
                 inputBeingBinded = input;
                 switch (vrControllers[controllerBeingBinded].inputTypes[setBeingBinded, input])
                 {
-                    case (byte)InputType.Unbind:
+                    case (byte)SimInputType.Unbound:
                         continue;
-                    case (byte)InputType.Keyboard:
+                    case (byte)SimInputType.Keyboard:
                         SetKeyBinding(bindedButtonNames[input]);
                         continue;
-                    case (byte)InputType.Gamepad:
+                    case (byte)SimInputType.Gamepad:
                         SetGamepadBinding(bindedButtonNames[input]);
                         continue;
-                    case (byte)InputType.MouseLeft:
+                    case (byte)SimInputType.MouseLeftClick:
                         SetMouseButton("LClick");
                         continue;
-                    case (byte)InputType.MouseRight:
+                    case (byte)SimInputType.MouseRightClick:
                         SetMouseButton("RClick");
                         continue;
-                    case (byte)InputType.MouseMiddle:
+                    case (byte)SimInputType.MouseMiddleClick:
                         SetMouseButton("MClick");
                         continue;
-                    case (byte)InputType.ScrollUp:
+                    case (byte)SimInputType.MouseScrollUp:
                         scrollValue = inputModifers[input];
                         SetMouseButton("ScrUp");
                         continue;
-                    case (byte)InputType.ScrollDown:
+                    case (byte)SimInputType.MouseScrollDown:
                         scrollValue = inputModifers[input];
                         SetMouseButton("ScrDwn");
                         continue;
-                    case (byte)InputType.Dpad:
+                    case (byte)SimInputType.GamepadDPadDirection:
                         SetDpadBinding(bindedButtonNames[input]);
                         continue;
                     // Trigger and Grip types are turned into analog right and left trigger
                     // bindings with scale 1.
-                    case (byte)InputType.Trigger:
+                    case (byte)SimInputType.GamepadRTDepreciated:
                         modifierValue = 1;
                         SetAnalogBinding("RTAxis");
                         continue;
-                    case (byte)InputType.Grip:
+                    case (byte)SimInputType.GamepadLTDepreciated:
                         modifierValue = 1;
                         SetAnalogBinding("LTAxis");
                         continue;
-                    case (byte)InputType.MouseXButton1:
+                    case (byte)SimInputType.MouseButton4:
                         SetMouseButton("MB4");
                         continue;
-                    case (byte)InputType.MouseXButton2:
+                    case (byte)SimInputType.MouseButton5:
                         SetMouseButton("MB5");
                         continue;
-                    case (byte)InputType.ScrollLeft:
+                    case (byte)SimInputType.MouseScrollLeft:
                         scrollValue = inputModifers[input];
                         SetMouseButton("ScrLft");
                         continue;
-                    case (byte)InputType.ScrollRight:
+                    case (byte)SimInputType.MouseScrollRight:
                         scrollValue = inputModifers[input];
                         SetMouseButton("ScrRgt");
                         continue;
-                    case (byte)InputType.AltSet:
+                    case (byte)SimInputType.UseAltBindings:
                         SetAction("useAlternateHold");
                         continue;
-                    case (byte)InputType.Analog:
+                    case (byte)SimInputType.AnalogAxis:
                         modifierValue = inputModifers[input];
                         SetAnalogBinding(bindedButtonNames[input]);
                         continue;

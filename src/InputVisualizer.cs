@@ -80,9 +80,9 @@ namespace VH
         /// Holds the raw int passed to SetGamepadType; a value matching neither case in
         /// SetButtonShapes falls back to the plain name as label, white colour and no glyph.
         /// </summary>
-        private int gamepadType = (int)GamepadTypes.Xbox360;
+        private int gamepadType = (int)SimGamepadType.Xbox360;
 
-        private int faceButtonColorMode = (int)FaceButtonColorModes.ColoredText;
+        private int faceButtonColorMode = (int)FaceButtonColorMode.OnGlyphs;
 
         private bool dispTopWinTitle = true;
 
@@ -107,7 +107,7 @@ namespace VH
         {
             // Analog graphics move only in virtual input mode; in any other mode they keep
             // whatever offsets they had last.
-            if (InputModeHandler.ActiveInputMode != InputModes.Virtual) return;
+            if (InputModeHandler.ActiveInputMode != InputMode.Virtual) return;
             UpdateAnalogInputGraphics();
         }
         #endregion
@@ -208,14 +208,14 @@ namespace VH
             if (useAlt)
             {
                 // left controller
-                if (inputSimulator.GetBindedButtonName(button, 3) != null )
-                    buttonTextR[button].text = inputSimulator.GetBindedButtonName(button, 3);
+                if (inputSimulator.GetBindedButtonName(button, 3, false) != null )
+                    buttonTextR[button].text = inputSimulator.GetBindedButtonName(button, 3, false);
                 else
                     buttonTextR[button].text = "";
 
                 // right controller
-                if (inputSimulator.GetBindedButtonName(button, 4) != null )
-                    buttonTextL[button].text = inputSimulator.GetBindedButtonName(button, 4);
+                if (inputSimulator.GetBindedButtonName(button, 4, false) != null )
+                    buttonTextL[button].text = inputSimulator.GetBindedButtonName(button, 4, false);
                 else
                     buttonTextL[button].text = "";
 
@@ -223,11 +223,11 @@ namespace VH
                 if (inputSimulator.GetButtonType(button, 4) == 2 || 
                     inputSimulator.GetButtonType(button, 4) == 8) 
                 {
-                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 4), button, true);
+                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 4, false), button, true);
                 }
                 else if (inputSimulator.GetButtonType(button, 4) == 30) 
                 {
-                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 4), button, true);
+                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 4, false), button, true);
                 }
                 else
                 {
@@ -238,11 +238,11 @@ namespace VH
                 if (inputSimulator.GetButtonType(button, 3) == 2 || 
                     inputSimulator.GetButtonType(button, 3) == 8) 
                 {
-                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 3), button, false);
+                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 3, false), button, false);
                 }
                 else if (inputSimulator.GetButtonType(button, 3) == 30) 
                 {
-                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 3), button, false);
+                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 3, false), button, false);
                 }
                 else
                 {
@@ -256,14 +256,14 @@ namespace VH
             else // not using alt binds
             {
                 // left controller
-                if (inputSimulator.GetBindedButtonName(button, 1) != null )
-                    buttonTextR[button].text = inputSimulator.GetBindedButtonName(button, 1);
+                if (inputSimulator.GetBindedButtonName(button, 1, false) != null )
+                    buttonTextR[button].text = inputSimulator.GetBindedButtonName(button, 1, false);
                 else
                     buttonTextR[button].text = "";
 
                 // right controller
-                if (inputSimulator.GetBindedButtonName(button, 2) != null )
-                    buttonTextL[button].text = inputSimulator.GetBindedButtonName(button, 2);
+                if (inputSimulator.GetBindedButtonName(button, 2, false) != null )
+                    buttonTextL[button].text = inputSimulator.GetBindedButtonName(button, 2, false);
                 else
                     buttonTextL[button].text = "";
 
@@ -271,11 +271,11 @@ namespace VH
                 if (inputSimulator.GetButtonType(button, 2) == 2 || 
                     inputSimulator.GetButtonType(button, 2) == 8) 
                 {
-                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 2), button, true);
+                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 2, false), button, true);
                 }
                 else if(inputSimulator.GetButtonType(button, 2) == 30)
                 {
-                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 2), button, true);
+                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 2, false), button, true);
                 }
                 else
                 {
@@ -286,11 +286,11 @@ namespace VH
                 if (inputSimulator.GetButtonType(button, 1) == 2 || 
                     inputSimulator.GetButtonType(button, 1) == 8) 
                 {
-                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 1), button, false);
+                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 1, false), button, false);
                 }
                 else if(inputSimulator.GetButtonType(button, 1) == 30)
                 {
-                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 1), button, false);
+                    SetButtonShapes(inputSimulator.GetBindedButtonName(button, 1, false), button, false);
                 }
                 else
                 {
@@ -335,7 +335,7 @@ namespace VH
 
             switch (gamepadType)
             {
-                case (int)GamepadTypes.Xbox360:
+                case (int)SimGamepadType.Xbox360:
                     FourButtonStyleData xboxStyleData = allGamepadStyles.Xbox.FaceButtons;
                     switch (buttonName)
                     {
@@ -443,7 +443,7 @@ namespace VH
 
                     }
                     break;
-                case (int)GamepadTypes.PS4:
+                case (int)SimGamepadType.DualShock4:
                     FourButtonStyleData psStyleData = allGamepadStyles.PlayStation.FaceButtons;
                     switch (buttonName)
                     {
@@ -684,7 +684,7 @@ namespace VH
             bool buttonIsDown = inputSimulator.GetButtonDown(button, controller);
             switch (faceButtonColorMode)
             {
-                case (int)FaceButtonColorModes.ColoredText:
+                case (int)FaceButtonColorMode.OnGlyphs:
                     if (isLeft)
                     {
                         // this one doesnt have a seperate buttonDown text color so just change the color
@@ -698,7 +698,7 @@ namespace VH
                         buttonSymbolsR[button].color = newColor;
                     }
                     break;
-                case (int)FaceButtonColorModes.ColoredImage:
+                case (int)FaceButtonColorMode.BehindGlyphs:
                     if (isLeft)
                     {
                         // In coloured image mode the background carries the face colour while
@@ -890,7 +890,7 @@ namespace VH
         {
             // Outside virtual mode the default message is used, which shows the foreground window
             // title when that is turned on.
-            InputMessages message = InputModeHandler.ActiveInputMode == InputModes.Virtual ? GetVirtualInputMessage() : InputMessages.Default;
+            InputMessages message = InputModeHandler.ActiveInputMode == InputMode.Virtual ? GetVirtualInputMessage() : InputMessages.Default;
             SetInputMessage(message);
         }
 

@@ -65,7 +65,7 @@ namespace VH
         {
             isHandheldEnabled = state;
             UpdateVrResolutionScaling();
-            SoundManager.Instance.PlaySoundEffect(state ? SoundEffect.Enable : SoundEffect.Disable);
+            SoundManager.Instance.PlaySoundEffect(state ? SoundEffect.HandheldEnable : SoundEffect.HandheldDisable);
         }
 
 

@@ -5,6 +5,7 @@ using uDesktopDuplication;
 using UnityEngine;
 using UnityEngine.UI;
 using uWindowCapture;
+using VH;
 
 public class ScreensManager : MonoBehaviour
 {

@@ -4,12 +4,6 @@ using UnityEngine;
 
 namespace VH
 {
-    /// <summary>
-    /// Root's menu index is cast directly to this enum, so the order here must match the Root
-    /// menu's buttons.
-    /// </summary>
-    public enum TopLevelMenu { Root, Welcome, OSC, Chatboxes }
-
     public class SwitchMenu : MonoBehaviour
     {
         [SerializeField] TopLevelMenu ParentMenu;
@@ -72,9 +66,6 @@ namespace VH
                 DebugUtilities.Log(string.Format("Menu id '{0}' is invalid, aborting menu change!", newMenuId));
                 return;
             }
-
-            SetTabPositon(selectedMenuId, false);
-            SetTabPositon(newMenuId, true);
 
             // On the first call selectedMenuId is -1, and MenuSetActiveState ignores it.
             MenuSetActiveState(selectedMenuId, false);

@@ -52,7 +52,7 @@ namespace VH
 
         private void Update()
         {
-            if (TrackingSettings.GetTransformUpdateMode() == TransformUpdateMode.Continous)
+            if (TrackingSettings.GetTransformUpdateMode() == TransformUpdateMode.EveryFrame)
             {
                 // Unity's null check catches a handler that was destroyed.
                 if (handler == true)

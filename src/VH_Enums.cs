@@ -281,6 +281,7 @@ namespace VH
         MouseScrollRight = 17,
         UseAltBindings = 20,
         AnalogAxis = 30,
+        AnalogScroll = 31,
     }
 
     /// <summary>

@@ -218,7 +218,7 @@ namespace VH
 
 			DebugUtilities.Log($"Starting Chatbox Msg Loop with loop time '{loopTime}'");
 
-			if (!VhOscManager.ValidateChatboxLoopTime(loopTime, shouldLog: true))
+			if (!VhOscManager.ValidateChatboxLoopTime(loopTime, sendLogs: true))
 			{
 				// Abort the looping if loop time is invalid
 				DebugUtilities.Log($"Chatbox loop aborted because Loop Time is invalid");

@@ -410,7 +410,7 @@ namespace VH
         {
             switch (settingName)
             {
-                case "getTitleFrom":
+                case "oscGetTitleFrom":
                     newGetTitleFrom = (VhOscGetTitleFrom)value;
                     break;
 

@@ -196,7 +196,7 @@ namespace VH
 			// component restarts.
 			float loopTime = VhOscConfigHandler.OscConfigData.AvatarsLoopTime;
 
-			if (!VhOscManager.ValidateAvatarsLoopTime(loopTime, shouldLog: true))
+			if (!VhOscManager.ValidateAvatarsLoopTime(loopTime, sendLogs: true))
 			{
 				// Abort the looping if loop time is invalid
 				yield break;

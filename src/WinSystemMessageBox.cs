@@ -16,7 +16,7 @@ namespace VH
             // with only an OK button.
             MessageBoxIcon icon = type switch
             {
-                OSMessageType.None => MessageBoxIcon.None,
+                OSMessageType.Normal => MessageBoxIcon.None,
                 OSMessageType.Warning => MessageBoxIcon.Warning,
                 OSMessageType.Error => MessageBoxIcon.Error,
                 OSMessageType.Info => MessageBoxIcon.Information,

@@ -71,7 +71,7 @@ namespace VH
         }
 
         //"this event handler is called when the icon in the system tray is double clicked"
-        private void notifyIcon1_DoubleClick(Object Sender, System.EventArgs e)
+        private void notifyIcon1_DoubleClick(object Sender, System.EventArgs e)
         {
             DebugUtilities.Log("You double clicked the icon");
 
@@ -79,13 +79,13 @@ namespace VH
         }
 
         //"this event handler is called when the menu item to restore the form is clicked"
-        private void menuItem_Restore_Click(Object Sender, System.EventArgs e)
+        private void menuItem_Restore_Click(object Sender, System.EventArgs e)
         {
             VH_System.ToggleMinimized();
         }
 
         //"this event handler is called when the menu item to quit the application is clicked"
-        private void menuItem_Quit_Click(Object Sender, System.EventArgs e)
+        private void menuItem_Quit_Click(object Sender, System.EventArgs e)
         {
             DebugUtilities.Log("You Selected Quit");
             VH_Shutdown.QuitApplication();

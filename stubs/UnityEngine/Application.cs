@@ -2,7 +2,8 @@
 // Stand-in only: Application.dataPath has a setter; Application.LastOpenedURL keeps the last OpenURL;
 // Input.SetMouseButtonDown(int button, bool down) makes GetMouseButtonDown true for the next frame's
 // (or the current frame's) Update; it clears at the end of that frame. Screen.currentResolution has a
-// setter (default 1920x1080). Input.Clear (on Engine.Reset) also calls the partial Input.ClearDevices. Time follows Engine's frame loop.
+// setter (default 1920x1080). Engine.Reset clears Input, also through the partial Input.ClearDevices
+// that another part of Input may implement. Time follows Engine's frame loop (see Object.cs).
 using System;
 using System.Collections.Generic;
 

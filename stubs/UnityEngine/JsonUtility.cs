@@ -50,12 +50,26 @@ namespace UnityEngine
             }
         }
 
+        // Unity writes a byte array as numbers, not base64.
+        sealed class Bytes : JsonConverter
+        {
+            public override bool CanConvert(Type t) => t == typeof(byte[]);
+            public override object ReadJson(JsonReader r, Type t, object o, JsonSerializer s) => s.Deserialize<List<byte>>(r)?.ToArray();
+            public override void WriteJson(JsonWriter w, object v, JsonSerializer s)
+            {
+                w.WriteStartArray();
+                foreach (var b in (byte[])v) w.WriteValue(b);
+                w.WriteEndArray();
+            }
+        }
+
         static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
             ContractResolver = new Resolver(),
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
             FloatFormatHandling = FloatFormatHandling.DefaultValue,
+            Converters = { new Bytes() },
         });
 
         public static string ToJson(object obj, bool prettyPrint = false)
@@ -67,13 +81,11 @@ namespace UnityEngine
             return sw.ToString();
         }
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            var o = Serial.New(type);
+            var o = Serial.New(typeof(T));
             FromJsonOverwrite(json, o);
-            return o;
+            return (T)o;
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
@@ -81,7 +93,7 @@ namespace UnityEngine
             if (string.IsNullOrWhiteSpace(json)) throw new ArgumentException("JSON parse error: The document is empty.");
             try
             {
-                using (var r = new JsonTextReader(new StringReader(json)))
+                using (var r = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None })
                 {
                     if (!r.Read() || r.TokenType != JsonToken.StartObject) throw new JsonReaderException("The document root must be an object.");
                     serializer.Populate(r, objectToOverwrite);

@@ -7,14 +7,17 @@
 //     reuses a live instance of that type if any, else one is made on a fresh child GameObject named after
 //     the field; engine types (GameObject, Transform, Text, Toggle, ...) are always a fresh child of the
 //     owner. Fresh objects are filled the same way. Null arrays/lists become empty, null strings "",
-//     null [Serializable] class fields a new instance. Then Awake+OnEnable run for every component whose
-//     GameObject is active (creation order); Start runs before each one's first Update.
+//     null fields of the project's [Serializable] classes and UnityEvents a new instance (filled too).
+//     Then Awake+OnEnable run for every component whose GameObject is active (creation order); Start
+//     runs before each one's first Update.
 //   Engine.Step(int frames = 1) / Step(float deltaTime): frames of FrameTime (or the given length):
 //     Time advances, Start for new ones, FixedUpdate (once per frame), trigger checks, Update,
 //     coroutines, LateUpdate, end-of-frame destroys. Engine.Advance(float seconds) steps FrameTime frames
 //     until that much time passed. Engine.FrameTime (default 1/60). Engine.QuitRequested (set by
-//     Application.Quit). Engine.Focus(bool) sends OnApplicationFocus to every component.
-//     Engine.Reset() destroys everything, time to 0, clears the quit flag, Input and Application state.
+//     Application.Quit, which first sends OnApplicationQuit). Engine.Focus(bool) sends
+//     OnApplicationFocus(bool) (both go to the components of active objects).
+//     Engine.Reset() destroys everything, time to 0, FrameTime to 1/60, clears the quit flag, Input and
+//     Application state (dataPath, LastOpenedURL).
 //   Outside LoadScene, Unity's rules: AddComponent on an active object calls Awake and OnEnable at once.
 //   Time follows the loop, never the wall clock. Colliders are spheres of diameter 1 in their transform's
 //   scale; pairs starting/stopping to overlap (one a trigger) get OnTriggerEnter/OnTriggerExit(other).
@@ -35,7 +38,6 @@ namespace UnityEngine
         internal readonly int id = ++nextId;
         internal bool destroyed;
         public virtual string name { get; set; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override bool Equals(object o) => o is Object x ? this == x : o == null && !this;
         public override int GetHashCode() => id;
@@ -45,16 +47,13 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { if (o) Engine.doomed.Add(o); }
         public static void DestroyImmediate(Object o) => Engine.Kill(o);
-        public static void DontDestroyOnLoad(Object o) { }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
 
         public static T FindAnyObjectByType<T>() where T : Object => FindAnyObjectByType<T>(FindObjectsInactive.Exclude);
         public static T FindAnyObjectByType<T>(FindObjectsInactive inactive) where T : Object => Engine.Find<T>(inactive == FindObjectsInactive.Include).FirstOrDefault();
         public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object => Engine.Find<T>(includeInactive).FirstOrDefault();
         public static T[] FindObjectsByType<T>(FindObjectsInactive inactive, FindObjectsSortMode mode) where T : Object => Engine.Find<T>(inactive == FindObjectsInactive.Include).ToArray();
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode mode) where T : Object => Engine.Find<T>(false).ToArray();
     }
 
     public class ScriptableObject : Object
@@ -69,13 +68,9 @@ namespace UnityEngine
         internal bool awoken, enabledCalled, started;
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => gameObject.GetComponent(t);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
         internal virtual bool On => gameObject.activeInHierarchy;
     }
 
@@ -140,7 +135,10 @@ namespace UnityEngine
             while (!done && stack.Count > 0)
             {
                 var top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception x) { Debug.LogException(x); break; }
+                if (!more) { stack.Pop(); continue; }
                 wait = top.Current;
                 if (wait is IEnumerator e) { stack.Push(e); continue; }
                 frame = Time.frameCount;

@@ -58,7 +58,7 @@ namespace UnityEngine
             {
                 var v = f.GetValue(target);
                 if (v == null) f.SetValue(target, v = Make(f.FieldType, f.Name, owner, queue, depth));
-                else if (Serial.IsPlain(f.FieldType) && !f.FieldType.IsValueType && depth < 7) FillFields(v, owner, queue, depth + 1);
+                else if (Project(f.FieldType) && depth < 7) FillFields(v, owner, queue, depth + 1);
             }
         }
 
@@ -83,7 +83,7 @@ namespace UnityEngine
             }
             if (t == typeof(Texture2D)) return new Texture2D(32, 32) { name = name };
             if (typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && Serial.IsEngine(t)) { var a = (Object)Serial.New(t); a.name = name; return a; }
-            if ((Serial.IsPlain(t) || typeof(UnityEventBase).IsAssignableFrom(t)) && !t.IsValueType && depth < 7)
+            if ((Project(t) || typeof(UnityEventBase).IsAssignableFrom(t)) && depth < 7)
             {
                 var o = Serial.New(t);
                 FillFields(o, owner, queue, depth + 1);
@@ -91,6 +91,8 @@ namespace UnityEngine
             }
             return null;
         }
+
+        static bool Project(Type t) => Serial.IsPlain(t) && !t.IsValueType && !Serial.IsEngine(t);
 
         static GameObject Child(Component owner, string name)
         {

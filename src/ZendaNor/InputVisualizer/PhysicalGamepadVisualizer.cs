@@ -13,7 +13,8 @@ namespace ZendaNor.InputVisualizer
     /// </summary>
     public class PhysicalGamepadVisualizer : MonoBehaviour
     {
-        // Indexed by GamepadStyle: only the given style's object is shown.
+        // Indexed by GamepadStyle: only the given style's object is shown; styles without art
+        // may be left empty.
         [SerializeField] GameObject[] styleVisuals = new GameObject[0];
         // Both indexed by GamepadButton.
         [SerializeField] Image[] buttonImages = new Image[0];
@@ -42,7 +43,8 @@ namespace ZendaNor.InputVisualizer
             style = gamepadStyle;
             for (int i = 0; i < styleVisuals.Length; i++)
             {
-                styleVisuals[i].SetActive(i == (int)style);
+                if (styleVisuals[i])
+                    styleVisuals[i].SetActive(i == (int)style);
             }
             Redraw();
         }

@@ -4,10 +4,11 @@
 //     still-null serialized field (public or [SerializeField], not static/readonly/[NonSerialized]) of
 //     the project's components (not the engine's) is filled: GameObject, Component and ScriptableObject
 //     types get an object; a project type (MonoBehaviour/ScriptableObject subclass outside the engine)
-//     reuses a live instance of that type if any, else one is made on a fresh child GameObject named after
-//     the field; engine types (GameObject, Transform, Text, Toggle, ...) are always a fresh child of the
-//     owner. Fresh objects are filled the same way. Null arrays/lists become empty, null strings "",
-//     null fields of the project's [Serializable] classes and UnityEvents a new instance (filled too).
+//     reuses a live instance of that type made before the fill (by `build` or earlier) if any, else one is
+//     made on a fresh child GameObject named after the field (one per field); engine types (GameObject,
+//     Transform, Text, Toggle, ...) are always a fresh child of the owner. Fresh objects are filled the
+//     same way. Null arrays/lists become empty, null strings "", null fields of the project's
+//     [Serializable] classes and UnityEvents a new instance (filled too).
 //     Then Awake+OnEnable run for every component whose GameObject is active (creation order); Start
 //     runs before each one's first Update.
 //   Engine.Step(int frames = 1) / Step(float deltaTime): frames of FrameTime (or the given length):

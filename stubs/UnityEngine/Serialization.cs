@@ -40,8 +40,11 @@ namespace UnityEngine
 
     static class Filler
     {
+        static List<Object> made;
+
         internal static void Fill(List<Component> list)
         {
+            made = Engine.objects.ToList();
             var queue = new Queue<Component>(list);
             var done = new HashSet<Component>();
             while (queue.Count > 0)
@@ -71,7 +74,7 @@ namespace UnityEngine
             {
                 if (!Serial.IsEngine(t))
                 {
-                    var found = Engine.objects.FirstOrDefault(o => o && t.IsInstanceOfType(o));
+                    var found = made.FirstOrDefault(o => o && t.IsInstanceOfType(o));
                     if (found != null) return found;
                 }
                 if (t.IsAbstract) return null;

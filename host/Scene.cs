@@ -26,6 +26,8 @@ namespace VH.Host
 			}
 			uDesktopDuplication.Manager.monitors.Clear();
 			uDesktopDuplication.Manager.monitors.Add(new uDesktopDuplication.Monitor("DISPLAY1", 1920, 1080));
+			// Window capture lists each monitor as a desktop window titled with its name.
+			uWindowCapture.UwcManager.AddWindow(new uWindowCapture.UwcWindow((IntPtr)0x10001, "DISPLAY1", 1920, 1080) { isDesktop = true });
 			Application.dataPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 			Engine.LoadScene(Build);
 		}
@@ -70,16 +72,39 @@ namespace VH.Host
 			Set(Get<HandheldOverlaysHandler>(), "_mainOverlay", main);
 			Set(Get<HandheldOverlaysHandler>(), "_topOverlay", top);
 
+			// The handheld, shown and hidden by the manager, the tracking and the input simulator; the
+			// input simulator sits under it, so it runs only while the handheld is shown.
+			var handheld = new GameObject("Handheld");
+			Get<InputSimulator>().transform.SetParent(handheld.transform, false);
+			Set(Get<HandheldManager>(), "handheldObject", handheld);
+			Set(Get<TrackingController>(), "handheld", handheld);
+			Set(Get<InputSimulator>(), "handheld", handheld);
+
 			// The tracked-device handler, and the stabilizer that follows the tracker.
 			var handler = new GameObject("Handler").AddComponent<Unity_SteamVR_Handler>();
 			Set(settings, "Handler", handler.gameObject);
 			Set(Get<TrackingController>(), "handler", handler);
 			Set(Get<TrackingController>(), "stabilizer", new GameObject("Stabilizer").AddComponent<XRTransformStabilizer>().transform);
+			// Each tracked pose carries its offset; the head's sits on its look point (HMD distance ahead).
+			foreach (var chain in new[] { "hmdBase hmdLook hmdOffset", "leftHandTracker leftHandOffset", "rightHandTracker rightHandOffset", "bothHands bothHandsOffset", "customTracker customOffset" })
+			{
+				Component parent = Get<TrackingController>();
+				foreach (var f in chain.Split(' ')) Set(Get<TrackingController>(), f, parent = Child(parent, f).transform);
+			}
 
 			// The root menu (ParentMenu Root) switches the top-level pages, one per TopLevelMenu id.
 			var menu = Get<SwitchMenu>();
 			Set(menu, "ParentMenu", TopLevelMenu.Root);
-			Set(menu, "menuButtons", Enumerable.Range(0, 12).Select(i => Child(menu, ((TopLevelMenu)i).ToString())).ToArray());
+			var pages = Enumerable.Range(0, 12).Select(i => Child(menu, ((TopLevelMenu)i).ToString())).ToArray();
+			Set(menu, "menuButtons", pages);
+			Set(menu, "MenuTabButtons", Enumerable.Range(0, 12).Select(i => Child(menu, (TopLevelMenu)i + "Tab")).ToArray());
+			// The Help page's controller; the OSC page's reset of the OSC config, its confirmation holding two buttons.
+			pages[(int)TopLevelMenu.Help].AddComponent<HelpMenuController>();
+			var reset = pages[(int)TopLevelMenu.OSC].AddComponent<ConfirmReset>();
+			Set(reset, "resetFunction", Enum.Parse(typeof(ConfirmReset).GetNestedType("Reset_Function", BindingFlags.NonPublic), "OscConfig"));
+			var confirm = Child(reset, "ResetConfirm");
+			Labelled(confirm.transform, "Button", 2);
+			Set(reset, "resetConfirmObj", confirm);
 
 			// The OSC page's steppers: the setting each one changes and its options.
 			Set(oscMenu, "getTitleFromStepper", Stepper(oscMenu, "oscGetTitleFrom", typeof(VhOscGetTitleFrom)));
@@ -93,6 +118,10 @@ namespace VH.Host
 			Set(Get<IssueResolver>(), "itemPrefab", item.gameObject);
 			Set(Get<InputVisualizerChanger>(), "GamepadVisualizerPrefab", Child(prefabs.transform, "PhysicalGamepadVisualizer", typeof(ZendaNor.InputVisualizer.PhysicalGamepadVisualizer)));
 
+			// The bindings page's panel for physical input mode, with its button back to virtual mode.
+			var bindingsMenu = new GameObject("BindingsMenuSwitcher").AddComponent<BindingsMenuSwitcher>();
+			Set(bindingsMenu, "physicalInputEnabledUI", Child(bindingsMenu, "PhysicalInputEnabledUI", typeof(PhysicalInputEnabledUI)));
+
 			// The console's texts, which the skins colour too.
 			var console = Get<ConsoleDisplay>();
 			console.textDisplays = Enumerable.Range(0, 3).Select(i => Child(console, "Text" + i, typeof(Text)).GetComponent<Text>()).ToArray();
@@ -100,6 +129,30 @@ namespace VH.Host
 
 			// The rebind message's Text.
 			Get<InputSimulator>().KeybindConfirm = Child(Get<InputSimulator>(), "KeybindConfirm", typeof(Text));
+
+			// The bindings page's sliders (shared with the settings, which reset and label them) and
+			// toggles, each calling the input simulator.
+			var sim = Get<InputSimulator>();
+			foreach (var (f, shared, value, max, call) in new (string, string, float, float, UnityEngine.Events.UnityAction<float>)[] {
+				("modifierValueSlider", "modifierSlider", 1, 5, sim.SetModifierValue), ("baseMouseSpeedSlider", "mouseSpeedSlider", 20, 100, sim.SetBaseMouseSpeed),
+				("baseScrollSpeedSlider", "scrollSpeedSlider", 5, 20, sim.SetBaseScrollSpeed), ("scrollValueSlider", "scrollSlider", 1, 10, sim.SetScrollValue) })
+			{
+				var s = Child(sim, f, typeof(Slider)).GetComponent<Slider>();
+				s.maxValue = max;
+				s.SetValueWithoutNotify(value);
+				s.onValueChanged.AddListener(call);
+				Set(sim, f, s);
+				Set(settings, shared, s);
+			}
+			foreach (var (f, call) in new (string, UnityEngine.Events.UnityAction<bool>)[] { ("leftTouchToggle", sim.SetPadTouchModeL),
+				("leftTouchAltToggle", sim.SetPadTouchModeLAlt), ("rightTouchToggle", sim.SetPadTouchModeR), ("rightTouchAltToggle", sim.SetPadTouchModeRAlt),
+				("doStickJitterToggle", sim.SetDoStickJitter), ("altSetSwapModeToggle", sim.SetAltSetSwapMode), ("defaultLayoutToggle", _ => sim.ChangeGamepadType(0)),
+				("xboxLayoutToggle", _ => sim.ChangeGamepadType(1)), ("ds4LayoutToggle", _ => sim.ChangeGamepadType(2)) })
+			{
+				var t = Child(sim, f, typeof(Toggle)).GetComponent<Toggle>();
+				t.onValueChanged.AddListener(call);
+				Set(sim, f, t);
+			}
 
 			// The window controller's object, and the title bar's restore button with its label and icon.
 			Set(Get<VH_UniWinCHelper>(), "uniWindowController", Child(Get<VH_UniWinCHelper>(), "UniWindowController", typeof(Kirurobo.UniWindowController)));
@@ -114,8 +167,9 @@ namespace VH.Host
 			foreach (var (f, n) in new[] { ("ps4ButtonSprites", 8), ("LStickSprites", 5), ("RStickSprites", 5), ("DPadSprites", 4), ("mouseSprites", 8) })
 				Set(visualizer, f, Enumerable.Range(0, n).Select(_ => new Sprite()).ToArray());
 
-			// Six colour groups of red, green, blue and alpha sliders (0 to 100, each change recolouring)
-			// and their number labels.
+			// Six colour groups of red, green, blue and alpha sliders (0 to 100, each change recolouring,
+			// starting at the shipped Default colour preset) and their number labels.
+			float[] shades = { 20, 30, 70, 40, 100, 0 };
 			Set(skins, "colorGameObjs", Enumerable.Range(0, 6).Select(i =>
 			{
 				var g = Child(skins, "Color" + i);
@@ -123,11 +177,92 @@ namespace VH.Host
 				{
 					var slider = Child(g.transform, "Slider" + c, typeof(Slider)).GetComponent<Slider>();
 					slider.maxValue = 100;
+					slider.SetValueWithoutNotify(c == 3 ? 100 : shades[i] + (c == 2 && i < 4 ? 5 : 0));
 					slider.onValueChanged.AddListener(_ => skins.ChangeSkinColor());
 				}
 				for (int c = 0; c < 4; c++) Child(g.transform, "Value" + c, typeof(Text));
 				return g;
 			}).ToArray());
+
+			// The face-button colour mode's toggles (On Glyphs at first): each sets its mode when turned on.
+			foreach (var (f, mode) in new[] { ("offToggle", 0), ("onGlyphsToggle", 1), ("behindGlyphsToggle", 2) })
+			{
+				var t = Child(skins, f, typeof(Toggle)).GetComponent<Toggle>();
+				t.SetIsOnWithoutNotify(mode == 1);
+				t.onValueChanged.AddListener(on => { if (on) skins.SetFaceColorMode(mode); });
+				Set(skins, f, t);
+			}
+			// The skins sit on the Colors page, hidden until it is opened (after the colours' auto-load).
+			skins.transform.SetParent(pages[(int)TopLevelMenu.Colors].transform, false);
+			pages[(int)TopLevelMenu.Colors].SetActive(false);
+
+			// The settings pages: each toggle of HandheldSettings calls its own setter or ChangeSetting with
+			// its setting's name (the default-gamepad pair when turned on), each slider ChangeSetting; each
+			// advanced slider's slider calls ValueChanged, HandheldSettings' with their setting's name. The
+			// General page's toggles too start at the setting's default; sliders in the range and label
+			// format below (else 0 to 1), stepping by one or a twentieth of the range.
+			var defaults = new SettingsData();
+			var ranges = new System.Collections.Generic.Dictionary<string, (float min, float max, bool whole, string label)>
+			{
+				["inputPriority"] = (0, 33554431, true, null), ["stickMultiplier"] = (0.1f, 5, false, null), ["fpsPreset"] = (1, 5, true, null),
+				["vrResolutionScale"] = (0.1f, 1, false, null), ["overlayResolutionScale"] = (0.25f, 2, false, null), ["numOfTaps"] = (1, 5, true, "Default"),
+				["tapTimeout"] = (0.2f, 3, false, "Seconds"), ["tapColSize"] = (0.01f, 0.3f, false, "Centimeters"), ["exitSphereSize"] = (0, 1, false, "PlusPercent"),
+				["desktopWinScale"] = (0.5f, 2, false, "Percent"),
+			};
+			(float min, float max, bool whole, string label) Range(string n) => ranges.TryGetValue(n, out var r) ? r : (0, 1, false, n.StartsWith("vol") ? "Percent" : "Default");
+			Slider NewSlider(Component owner, string field, string n)
+			{
+				var s = Child(owner, field, typeof(Slider)).GetComponent<Slider>();
+				var r = Range(n);
+				(s.minValue, s.maxValue, s.wholeNumbers) = (r.min, r.max, r.whole);
+				if (typeof(SettingsData).GetField(n) is FieldInfo d) s.SetValueWithoutNotify(Convert.ToSingle(d.GetValue(defaults)));
+				return s;
+			}
+			foreach (var (owner, f) in new Component[] { settings, Get<GeneralSettingsUI>() }.SelectMany(c => c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Select(f => (c, f))))
+			{
+				if (f.GetValue(owner) != null) continue;
+				string n = System.Text.RegularExpressions.Regex.Replace(f.Name, "(Toggle|Tgl|Slider)$", "");
+				var d = typeof(SettingsData).GetField(n, BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
+				var set = typeof(HandheldSettings).GetMethod("Set" + char.ToUpper(n[0]) + n.Substring(1), new[] { typeof(bool) });
+				if (f.FieldType == typeof(Toggle))
+				{
+					var t = Child(owner, f.Name, typeof(Toggle)).GetComponent<Toggle>();
+					t.SetIsOnWithoutNotify(d != null ? (bool)d.GetValue(defaults) : n == "xboxController");
+					if (owner == settings)
+						t.onValueChanged.AddListener(set != null ? (UnityEngine.Events.UnityAction<bool>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<bool>), settings, set)
+							: d != null ? _ => settings.ChangeSetting(d.Name) : on => { if (on) settings.ChangeSetting(n == "xboxController" ? "defaultXbox" : "defaultDs4"); });
+					Set(owner, f.Name, t);
+				}
+				else if (f.FieldType == typeof(Slider) && d != null)
+				{
+					var s = NewSlider(settings, f.Name, n);
+					s.onValueChanged.AddListener(_ => settings.ChangeSetting(d.Name));
+					Set(settings, f.Name, s);
+				}
+			}
+			foreach (var c in UnityEngine.Object.FindObjectsByType<MonoBehaviour>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+				foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Where(f => f.FieldType == typeof(AdvancedSlider) && f.GetValue(c) == null))
+				{
+					string n = f.Name == "enterSphereSizeAS" ? "tapColSize" : f.Name.Replace("AS", "");
+					var a = Child(c, f.Name).AddComponent<AdvancedSlider>();
+					var s = NewSlider(a, "Slider", n);
+					s.onValueChanged.AddListener(a.ValueChanged);
+					Set(a, "mySlider", s);
+					Set(a, "myValTxt", Child(a, "Value", typeof(Text)).GetComponent<Text>());
+					Set(a, "settingName", c is HandheldSettings ? n : "");
+					Set(a, "changeInterval", s.wholeNumbers ? 1 : (s.maxValue - s.minValue) / 20);
+					Set(a, "displayType", Enum.Parse(typeof(AdvancedSlider).GetNestedType("DisplayType", BindingFlags.NonPublic), Range(n).label ?? "Default"));
+					Set(c, f.Name, a);
+				}
+
+			// The tap spheres: TapControllers' trigger and the other controller's sphere, both at the enter
+			// size; the tap setting switches TapControllers' on and off.
+			var tap = Get<TapControllers>();
+			var otherSphere = new GameObject("OtherTapSphere").AddComponent<Collider>();
+			tap.gameObject.AddComponent<Collider>().isTrigger = true;
+			tap.transform.localScale = otherSphere.transform.localScale = Vector3.one * 0.085f;
+			Set(tap, "otherSphere", otherSphere.transform);
+			Set(settings, "tapSphereObj", tap.gameObject);
 
 			// The screen quads: desktop (uDesktopDuplication) and window (uWindowCapture) textures
 			// for each eye, and the texts shown while there is no source.
@@ -137,6 +272,10 @@ namespace VH.Host
 					Set(screens, s + q, Child(screens, s + q, typeof(MeshRenderer), q.StartsWith("Udd") ? typeof(uDesktopDuplication.Texture) : typeof(uWindowCapture.UwcWindowTexture)));
 				Set(screens, s + "NoSource", Child(screens, s + "NoSource", typeof(Text)));
 			}
+			// A custom ratio turns the Custom aspect toggle on, which selects the custom aspect mode.
+			var customTgl = Child(screens, "aspectCustomTgl", typeof(Toggle)).GetComponent<Toggle>();
+			customTgl.onValueChanged.AddListener(screens.ToggledAspectCustom);
+			Set(screens, "aspectCustomTgl", customTgl);
 		}
 
 		// A button with its own Image and, under it, a Text and a glyph Image.

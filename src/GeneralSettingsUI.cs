@@ -72,6 +72,7 @@ namespace VH
         void SetDesktopWinScale(float scale)
         {
             desktopWinScaleAS.SetSliderValue(scale);
+            Settings.desktopWinScale = scale;
             VH_System.SetWindowScale(scale);
         }
 

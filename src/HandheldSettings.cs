@@ -956,6 +956,8 @@ namespace VH
 			{
 				if (!Directory.Exists(SavePath.Path) || !FileSystem.Exists(path))
 				{
+					// The General settings toggles get their listeners and defaults here too.
+					GeneralSettingsUI.LoadSettings(settingsData);
 					// With no file yet, the flag is set back before TrySave so the defaults in
 					// settingsData are written out as the new file.
 					isNotLoading = true;
@@ -971,7 +973,8 @@ namespace VH
 				DebugUtilities.Log("Failed to load Handheld Settings: " + e.Message);
 				// On a read or parse failure the current in-memory defaults are kept and the flag
 				// is restored so later changes still save; the broken file is overwritten on the
-				// next save.
+				// next save. The General settings toggles get their listeners here too.
+				GeneralSettingsUI.LoadSettings(settingsData);
 				isNotLoading = true;
 				return;
 			}

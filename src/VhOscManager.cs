@@ -140,11 +140,11 @@ namespace VH
             AviParamsObjExistance();
         }
 
-        private const float destroyWaitTime = 1f;
+        private const float destroyWaitTime = VhOscChatbox.MsgCooldownTime;
         private Coroutine delayDestroyOscSenderCo;
         /// <summary>
-        /// The delay leaves time for the chatbox to hide using the sender before the sender is
-        /// destroyed. Restarting the coroutine means only the last request counts.
+        /// The delay, the chatbox's cooldown, leaves time for the chatbox to hide using the sender
+        /// before the sender is destroyed. Restarting the coroutine means only the last request counts.
         /// </summary>
         private void StartDestroyOscSender()
         {

@@ -33,11 +33,13 @@ namespace OscCore
     {
         public OscWriter Writer { get; } = new OscWriter();
         private readonly Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+        private readonly IPEndPoint target;
 
-        // A malformed IP address or a port out of range throws.
+        // A malformed IP address or a port out of range throws. The socket stays unconnected, so a
+        // send is fire-and-forget: no error comes back when nobody listens.
         public OscClient(string ipAddress, int port)
         {
-            socket.Connect(new IPEndPoint(IPAddress.Parse(ipAddress), port));
+            target = new IPEndPoint(IPAddress.Parse(ipAddress), port);
         }
 
         public void Send(string address, int value)
@@ -61,6 +63,6 @@ namespace OscCore
         }
 
         // Sends the message prepared in Writer.
-        public void SendWriter() => socket.Send(Writer.Buffer, Writer.Length, SocketFlags.None);
+        public void SendWriter() => socket.SendTo(Writer.Buffer, Writer.Length, SocketFlags.None, target);
     }
 }

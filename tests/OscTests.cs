@@ -140,7 +140,7 @@ namespace VH.Tests
 				using var udp = Listen();
 				ShowChatbox();
 				Read(udp);
-				var screens = UnityEngine.Object.FindAnyObjectByType<ScreensManager>();
+				var screens = Find<ScreensManager>();
 				var list = Get<UwcWindowList>(screens, "uwcWindowList");
 				UwcManager.AddWindow(new UwcWindow((IntPtr)1, "Game", 1280, 720) { isAltTabWindow = true });
 				UwcManager.AddWindow(new UwcWindow((IntPtr)2, "Emulator ✨", 1280, 720) { isAltTabWindow = true });
@@ -217,17 +217,17 @@ namespace VH.Tests
 				Assert.Equal(P + "Handheld_On ,T", Read(udp));
 				HandheldSettings.Instance.ChangeSelectedProfile(3);
 				Assert.Equal(P + "Bindings_Profile ,i 3", Read(udp));
-				UnityEngine.Object.FindAnyObjectByType<InputSimulator>(FindObjectsInactive.Include).ToggleDS4Controller();
+				Find<InputSimulator>().ToggleDS4Controller();
 				Assert.Equal(P + "Gamepad_Type ,i 2", Read(udp));
-				var screens = UnityEngine.Object.FindAnyObjectByType<ScreensManager>();
+				var screens = Find<ScreensManager>();
 				screens.SetEditingScreen((int)Screens.Top);
 				screens.ToggledScreenEnabled(true);
 				screens.SetEditingScreen((int)Screens.Main);
 				screens.ToggledScreenEnabled(false);
 				Assert.Equal(P + "Screens_Main ,F", Read(udp));
-				UnityEngine.Object.FindAnyObjectByType<SkinsController>().SelectedProfilePlus();
+				Find<SkinsController>().SelectedProfilePlus();
 				Assert.Equal(P + "Color_Profile ,i 1", Read(udp));
-				Get<Toggle>(UnityEngine.Object.FindAnyObjectByType<TrackingSettingsUI>(), "_trackHeadLookToggle").isOn = true;
+				Get<Toggle>(Find<TrackingSettingsUI>(), "_trackHeadLookToggle").isOn = true;
 				Assert.Equal(P + "Tracker_Mode ,i 3", Read(udp));
 
 				Assert.Equal(P + "Handheld_On ,T", Await(udp));

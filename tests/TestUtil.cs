@@ -14,5 +14,8 @@ namespace VH.Tests
 				f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 			return (T)f.GetValue(target is Type ? null : target);
 		}
+
+		// The program's component of that type, also on a hidden page.
+		public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindAnyObjectByType<T>(UnityEngine.FindObjectsInactive.Include);
 	}
 }

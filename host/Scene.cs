@@ -240,6 +240,10 @@ namespace VH.Host
 					Set(settings, f.Name, s);
 				}
 			}
+			// The input blocking follows its two toggles too.
+			var blocking = Get<InputBlockingController>();
+			foreach (var (f, call) in new (string, UnityEngine.Events.UnityAction<bool>)[] { ("blockInputsToggle", blocking.SetDoBlockInputs), ("dashDetectionToggle", blocking.SetDashboardDetection) })
+				((Toggle)typeof(HandheldSettings).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(settings)).onValueChanged.AddListener(call);
 			foreach (var c in UnityEngine.Object.FindObjectsByType<MonoBehaviour>(FindObjectsInactive.Include, FindObjectsSortMode.None))
 				foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Where(f => f.FieldType == typeof(AdvancedSlider) && f.GetValue(c) == null))
 				{

@@ -74,6 +74,11 @@ namespace VH.Tests
 
 				HandheldManager.Instance.ToggleHandheld();
 				Assert.Equal(0, set.ReadRawSetPriority(SteamVR_Input_Sources.Any));
+
+				// With blocking turned off in the settings, showing the handheld blocks nothing.
+				TestUtil.Get<Toggle>(HandheldSettings.Instance, "blockInputsToggle").isOn = false;
+				HandheldManager.Instance.ToggleHandheld();
+				Assert.Equal(0, set.ReadRawSetPriority(SteamVR_Input_Sources.Any));
 			});
 		}
 

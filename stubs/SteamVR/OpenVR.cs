@@ -62,7 +62,7 @@ namespace Valve.VR
             return EVROverlayError.None;
         }
 
-        public void ShowDashboard(string overlayToShow) => VRRuntime.ShowDashboard(overlayToShow);
+        public void ShowDashboard(string overlayToShow) => VRRuntime.DashboardOverlay = overlayToShow;
     }
 
     public class CVRSettings
@@ -127,23 +127,13 @@ namespace Valve.VR
         // Key of the overlay the dashboard shows: "" for another page, null while it is closed.
         public static string DashboardOverlay { get; set; }
         public static bool DashboardOpen => DashboardOverlay != null;
-        public static event Action<string> DashboardShown;
         public static readonly List<(string appKey, ulong actionSetHandle, ulong inputSourceHandle, bool showOnDesktop)> BindingUIRequests =
             new List<(string, ulong, ulong, bool)>();
 
-        // Starts afresh: no devices, overlays, requests, listeners or action states; SteamVR defaults.
-        // With present false OpenVR.System and the other interfaces stay null, as with no runtime installed.
+        // Starts the runtime with SteamVR's default settings. With present false OpenVR.System and the
+        // other interfaces stay null, as with no runtime installed.
         public static void Start(bool present = true)
         {
-            Array.Clear(devices, 0, devices.Length);
-            overlays.Clear();
-            events.Clear();
-            BindingUIRequests.Clear();
-            DashboardOverlay = null;
-            DashboardShown = null;
-            initialized = false;
-            SteamVR_Events.DeviceConnected.RemoveAllListeners();
-            SteamVR_Actions.Build();
             OpenVR.System = present ? new CVRSystem() : null;
             OpenVR.Overlay = present ? new CVROverlay() : null;
             OpenVR.Settings = present ? new CVRSettings() : null;
@@ -169,12 +159,6 @@ namespace Valve.VR
         public static ulong RegisterOverlay(string key) => overlays[key] = ++nextOverlay;
 
         public static void UnregisterOverlay(string key) => overlays.Remove(key);
-
-        internal static void ShowDashboard(string key)
-        {
-            DashboardOverlay = key;
-            DashboardShown?.Invoke(key);
-        }
 
         internal static void Initialize()
         {

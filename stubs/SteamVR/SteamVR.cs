@@ -131,16 +131,8 @@ namespace Valve.VR
 
     public static class SteamVR_Actions
     {
-        public static SteamVR_Input_ActionSet_default _default { get; private set; }
-        public static SteamVR_Input_ActionSet_actions actions { get; private set; }
+        public static readonly SteamVR_Input_ActionSet_default _default = new SteamVR_Input_ActionSet_default();
+        public static readonly SteamVR_Input_ActionSet_actions actions = new SteamVR_Input_ActionSet_actions();
         public static SteamVR_Action_Single default_trigger_analog => _default.trigger_analog;
-
-        static SteamVR_Actions() => Build();
-
-        internal static void Build()
-        {
-            _default = new SteamVR_Input_ActionSet_default();
-            actions = new SteamVR_Input_ActionSet_actions();
-        }
     }
 }

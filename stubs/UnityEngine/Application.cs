@@ -2,8 +2,7 @@
 // Stand-in only: Application.dataPath has a setter; Application.LastOpenedURL keeps the last OpenURL;
 // Input.SetMouseButtonDown(int button, bool down) makes GetMouseButtonDown true for the next frame's
 // (or the current frame's) Update; it clears at the end of that frame. Screen.currentResolution has a
-// setter (default 1920x1080). Engine.Reset clears Input, also through the partial Input.ClearDevices
-// that another part of Input may implement. Time follows Engine's frame loop (see Object.cs).
+// setter (default 1920x1080). Time follows Engine's frame loop (see Object.cs).
 using System;
 using System.Collections.Generic;
 
@@ -44,7 +43,6 @@ namespace UnityEngine
         public static void OpenURL(string url) => LastOpenedURL = url;
         public static void Quit() => Engine.Quit();
         internal static void Raise(string s, string stack, LogType type) => logMessageReceived?.Invoke(s, stack, type);
-        internal static void Clear() { dataPath = ""; LastOpenedURL = null; }
     }
 
     public static partial class Input
@@ -53,8 +51,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => mouseDown.Contains(button);
         public static void SetMouseButtonDown(int button, bool down) { if (down) mouseDown.Add(button); else mouseDown.Remove(button); }
         internal static void EndFrame() => mouseDown.Clear();
-        static partial void ClearDevices();
-        internal static void Clear() { mouseDown.Clear(); ClearDevices(); }
     }
 
     public struct Resolution

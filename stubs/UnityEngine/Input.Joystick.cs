@@ -28,12 +28,6 @@ namespace UnityEngine
             joystickNames[slot] = name;
         }
 
-        static partial void ClearDevices()
-        {
-            joystickNames.Clear();
-            keysHeld.Clear();
-        }
-
         // Stand-in only: holds or releases a key.
         public static void SetKey(KeyCode key, bool held)
         {

@@ -17,8 +17,6 @@
 //     until that much time passed. Engine.FrameTime (default 1/60). Engine.QuitRequested (set by
 //     Application.Quit, which first sends OnApplicationQuit). Engine.Focus(bool) sends
 //     OnApplicationFocus(bool) (both go to the components of active objects).
-//     Engine.Reset() destroys everything, time to 0, FrameTime to 1/60, clears the quit flag, Input and
-//     Application state (dataPath, LastOpenedURL).
 //   Outside LoadScene, Unity's rules: AddComponent on an active object calls Awake and OnEnable at once.
 //   Time follows the loop, never the wall clock. Colliders are spheres of diameter 1 in their transform's
 //   scale; pairs starting/stopping to overlap (one a trigger) get OnTriggerEnter/OnTriggerExit(other).

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 namespace ZendaNor.PhysicalInput
@@ -63,13 +64,8 @@ namespace ZendaNor.PhysicalInput
             GamepadButton.Select, GamepadButton.Start, GamepadButton.LeftStick, GamepadButton.RightStick,
             GamepadButton.Home, GamepadButton.Extra
         };
-        static readonly GamepadButton[] playStationLayout =
-        {
-            GamepadButton.West, GamepadButton.South, GamepadButton.East, GamepadButton.North,
-            GamepadButton.LeftShoulder, GamepadButton.RightShoulder, GamepadButton.LeftTrigger, GamepadButton.RightTrigger,
-            GamepadButton.Select, GamepadButton.Start, GamepadButton.LeftStick, GamepadButton.RightStick,
-            GamepadButton.Home, GamepadButton.Extra
-        };
+        static readonly GamepadButton[] playStationLayout = new[] { GamepadButton.West, GamepadButton.South, GamepadButton.East, GamepadButton.North }
+            .Concat(nintendoLayout.Skip(4)).ToArray();
 
         public string Name { get; }
         public GamepadStyle Style { get; }

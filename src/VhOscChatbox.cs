@@ -47,8 +47,8 @@ namespace VH
 
 		public void InitializeChatbox()
 		{
-			SetChatboxMsgTemplate(OscSettings.messageTemplate);
 			SetGetTitleFrom(OscSettings.getTitleFrom);
+			SetChatboxMsgTemplate(OscSettings.messageTemplate);
 			SetUpdMsgWhen(OscSettings.updMsgWhen);
 
 			// The instance is published only after the settings are applied.

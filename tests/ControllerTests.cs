@@ -126,6 +126,11 @@ namespace VH.Tests
 				Assert.True(TestUtil.Get<GameObject>(changer, "VRInputVisuals").activeSelf && sim.activeSelf);
 				Assert.StartsWith("Double tap your controllers together", Intro());
 				Assert.False(Object.FindAnyObjectByType<PhysicalInputEnabledUI>());
+				// Unplugging the pad leaves the mode as it is.
+				Input.SetJoystickName(0, "");
+				Engine.Step();
+				Assert.Equal(InputMode.Virtual, InputModeHandler.ActiveInputMode);
+				Assert.True(sim.activeSelf && !Visualizer());
 			});
 		}
 	}

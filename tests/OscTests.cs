@@ -161,6 +161,11 @@ namespace VH.Tests
 					Menu.ApplyChatboxSettings();
 					Assert.Equal(Chatbox + $"🎮 Playing \"{title}\" on Virtual Handheld", Await(udp));
 				}
+				// The chatbox shown again takes the title from where the settings say at once.
+				Menu.EnableChatboxToggled(false);
+				Assert.Equal(Hide, Await(udp));
+				Menu.EnableChatboxToggled(true);
+				Assert.Equal(Chatbox + "🎮 Playing \"Browser\" on Virtual Handheld", Await(udp));
 				SetForegroundWindow((IntPtr)0x10010); // back to the program's own window
 			});
 		}

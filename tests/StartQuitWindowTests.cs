@@ -137,8 +137,8 @@ namespace VH.Tests
 				Assert.True(IsIconic(window));
 				VH_System.ToggleMinimized();
 
-				// Window scale: the size from 1000x600, the edge at y + height kept.
-				Assert.Equal(new Vector2(1000, 600), uniWin.windowSize);
+				// Window scale: the size from 1000x600, the edge at y + height kept (the screen's 1080 at first).
+				Assert.Equal((new Vector2(1000, 600), 480f), (uniWin.windowSize, uniWin.windowPosition.y));
 				float edge = uniWin.windowPosition.y + uniWin.windowSize.y;
 				Get<AdvancedSlider>(GeneralSettingsUI.Instance, "desktopWinScaleAS").SetSliderValue(1.5f);
 				GeneralSettingsUI.Instance.ApplyWinScalePressed();

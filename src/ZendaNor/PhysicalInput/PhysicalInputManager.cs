@@ -4,9 +4,9 @@ using UnityEngine;
 namespace ZendaNor.PhysicalInput
 {
     /// <summary>
-    /// Follows the first joystick the engine reports: a pad coming, going or being swapped raises
-    /// OnGamepadChanged (with null when none is left), and each frame the current pad's buttons
-    /// are read.
+    /// Follows the first joystick the engine reports: a pad coming or being swapped raises
+    /// OnGamepadChanged with the pad that is there; when the last one goes, CurrentGamepad becomes
+    /// null. Each frame the current pad's buttons are read.
     /// </summary>
     public class PhysicalInputManager : MonoBehaviour
     {
@@ -21,7 +21,7 @@ namespace ZendaNor.PhysicalInput
             {
                 CurrentGamepad = name == null ? null : new PhysicalGamepad(name);
                 VH.DebugUtilities.Log(name == null ? "Physical gamepad disconnected" : $"Physical gamepad connected: {name} ({CurrentGamepad.Style})");
-                OnGamepadChanged?.Invoke(CurrentGamepad);
+                if (CurrentGamepad != null) OnGamepadChanged?.Invoke(CurrentGamepad);
             }
 
             CurrentGamepad?.ReadButtons();

@@ -92,22 +92,33 @@ namespace VH.Host
 				foreach (var f in chain.Split(' ')) Set(Get<TrackingController>(), f, parent = Child(parent, f).transform);
 			}
 
-			// The root menu (ParentMenu Root) switches the top-level pages, one per TopLevelMenu id.
-			var menu = Get<SwitchMenu>();
-			Set(menu, "ParentMenu", TopLevelMenu.Root);
-			var pages = Enumerable.Range(0, 12).Select(i => Child(menu, ((TopLevelMenu)i).ToString())).ToArray();
-			Set(menu, "menuButtons", pages);
-			Set(menu, "MenuTabButtons", Enumerable.Range(0, 12).Select(i => Child(menu, (TopLevelMenu)i + "Tab")).ToArray());
-			// The Help page's controller; the OSC page's reset of the OSC config, its confirmation holding two buttons.
+			// The root menu (ParentMenu Root) switches the top-level pages, one per TopLevelMenu id; the
+			// OSC page has its own tabs, the avatar parameter list on the third.
+			var pages = Tabs(Get<SwitchMenu>(), TopLevelMenu.Root, Enumerable.Range(0, 12).Select(i => ((TopLevelMenu)i).ToString()).ToArray());
+			Tabs(Child(pages[(int)TopLevelMenu.OSC].transform, "OscTabs").AddComponent<SwitchMenu>(), TopLevelMenu.OSC, "Settings", "Chatbox", "AvatarParameters");
+			// The Help page's controller; a collapsible section of the General page, its toggle beside it.
 			pages[(int)TopLevelMenu.Help].AddComponent<HelpMenuController>();
+			var section = Child(pages[(int)TopLevelMenu.General].transform, "MoreSettings", typeof(Toggle)).AddComponent<ExpandToggle>();
+			(section.rect, section.expandHeight, section.collapseHeight) = ((RectTransform)section.transform, 265, 55);
+			// The OSC page's two-step reset of the OSC config: its button opens the confirmation (at
+			// first hidden, like the done text), whose two buttons confirm and cancel.
 			var reset = pages[(int)TopLevelMenu.OSC].AddComponent<ConfirmReset>();
 			Set(reset, "resetFunction", Enum.Parse(typeof(ConfirmReset).GetNestedType("Reset_Function", BindingFlags.NonPublic), "OscConfig"));
+			var resetButton = Labelled(reset, "ResetButton", 1)[0];
+			resetButton.GetComponent<Button>().onClick.AddListener(reset.ResetBtnPressed);
 			var confirm = Child(reset, "ResetConfirm");
-			Labelled(confirm.transform, "Button", 2);
+			var choices = Labelled(confirm.transform, "Button", 2).Select(g => g.GetComponent<Button>()).ToArray();
+			choices[0].onClick.AddListener(() => reset.ResetConfirm(true));
+			choices[1].onClick.AddListener(() => reset.ResetConfirm(false));
+			var done = Child(reset, "ResetConfirmed");
+			confirm.SetActive(false);
+			done.SetActive(false);
+			Set(reset, "resetBtnObj", resetButton);
 			Set(reset, "resetConfirmObj", confirm);
+			Set(reset, "resetConfimedObj", done);
 
 			// The OSC page's steppers: the setting each one changes and its options.
-			Set(oscMenu, "getTitleFromStepper", Stepper(oscMenu, "oscGetTitleFrom", typeof(VhOscGetTitleFrom)));
+			Set(oscMenu, "getTitleFromStepper", Stepper(oscMenu, "getTitleFrom", typeof(VhOscGetTitleFrom)));
 			Set(oscMenu, "updMsgWhenStepper", Stepper(oscMenu, "oscUpdMsgWhen", typeof(VhOscUpdMsgWhen)));
 
 			// Prefabs: kept under an inactive object, so they are not live in the scene.
@@ -116,7 +127,15 @@ namespace VH.Host
 			var item = Child(prefabs.transform, "IssueResolverItem").AddComponent<IssueResolverItem>();
 			item.mainButton = Labelled(item, "Button", 1)[0].GetComponent<Button>();
 			Set(Get<IssueResolver>(), "itemPrefab", item.gameObject);
-			Set(Get<InputVisualizerChanger>(), "GamepadVisualizerPrefab", Child(prefabs.transform, "PhysicalGamepadVisualizer", typeof(ZendaNor.InputVisualizer.PhysicalGamepadVisualizer)));
+			// The physical pad's visualizer: blank art per pad style, an Image with its glyph Text per
+			// button, and the two sticks' Images.
+			var pad = Child(prefabs.transform, "PhysicalGamepadVisualizer").AddComponent<ZendaNor.InputVisualizer.PhysicalGamepadVisualizer>();
+			Set(pad, "styleVisuals", Enum.GetNames(typeof(ZendaNor.PhysicalInput.GamepadStyle)).Select(n => Child(pad, n)).ToArray());
+			var padButtons = Enum.GetNames(typeof(ZendaNor.PhysicalInput.GamepadButton)).Select(n => Child(pad, n, typeof(Image))).ToArray();
+			Set(pad, "buttonImages", padButtons.Select(b => b.GetComponent<Image>()).ToArray());
+			Set(pad, "buttonGlyphs", padButtons.Select(b => Child(b.transform, "Glyph", typeof(Text)).GetComponent<Text>()).ToArray());
+			Set(pad, "stickImages", new[] { "LeftStickImage", "RightStickImage" }.Select(n => Child(pad, n, typeof(Image)).GetComponent<Image>()).ToArray());
+			Set(Get<InputVisualizerChanger>(), "GamepadVisualizerPrefab", pad.gameObject);
 
 			// The bindings page's panel for physical input mode, with its button back to virtual mode.
 			var bindingsMenu = new GameObject("BindingsMenuSwitcher").AddComponent<BindingsMenuSwitcher>();
@@ -240,9 +259,10 @@ namespace VH.Host
 					Set(settings, f.Name, s);
 				}
 			}
-			// The input blocking follows its two toggles too.
+			// The input blocking follows its two toggles too, the input simulator the two reset-state toggles.
 			var blocking = Get<InputBlockingController>();
-			foreach (var (f, call) in new (string, UnityEngine.Events.UnityAction<bool>)[] { ("blockInputsToggle", blocking.SetDoBlockInputs), ("dashDetectionToggle", blocking.SetDashboardDetection) })
+			foreach (var (f, call) in new (string, UnityEngine.Events.UnityAction<bool>)[] { ("blockInputsToggle", blocking.SetDoBlockInputs),
+				("dashDetectionToggle", blocking.SetDashboardDetection), ("dontResetStatesToggle", _ => sim.ToggleDoResetStates()), ("resetAllStatesToggle", _ => sim.ToggleDoResetAllStates()) })
 				((Toggle)typeof(HandheldSettings).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(settings)).onValueChanged.AddListener(call);
 			foreach (var c in UnityEngine.Object.FindObjectsByType<MonoBehaviour>(FindObjectsInactive.Include, FindObjectsSortMode.None))
 				foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Where(f => f.FieldType == typeof(AdvancedSlider) && f.GetValue(c) == null))
@@ -290,6 +310,21 @@ namespace VH.Host
 			Child(g.transform, "Glyph", typeof(Image));
 			return g;
 		}).ToArray();
+
+		// A SwitchMenu's pages and tabs, each tab's Button opening its page.
+		static GameObject[] Tabs(SwitchMenu menu, TopLevelMenu parent, params string[] names)
+		{
+			Set(menu, "ParentMenu", parent);
+			var pages = names.Select(n => Child(menu, n)).ToArray();
+			Set(menu, "menuButtons", pages);
+			Set(menu, "MenuTabButtons", names.Select((n, i) =>
+			{
+				var tab = Child(menu, n + "Tab", typeof(Image), typeof(Button));
+				tab.GetComponent<Button>().onClick.AddListener(() => menu.SetActiveMenu(i));
+				return tab;
+			}).ToArray());
+			return pages;
+		}
 
 		static Stepper Stepper(Component owner, string setting, Type options)
 		{

@@ -16,7 +16,7 @@ namespace VH
             // Swaps the reset button for the confirm prompt, whose buttons start disabled.
             resetBtnObj.SetActive(false);
 
-            Button[] buttons = resetConfirmObj.GetComponentsInChildren<Button>();
+            Button[] buttons = resetConfirmObj.GetComponentsInChildren<Button>(true);
             foreach (Button btn in buttons) btn.interactable = false;
             resetConfirmObj.SetActive(true);
 

@@ -410,7 +410,7 @@ namespace VH
         {
             switch (settingName)
             {
-                case "oscGetTitleFrom":
+                case "getTitleFrom":
                     newGetTitleFrom = (VhOscGetTitleFrom)value;
                     break;
 

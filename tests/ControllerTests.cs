@@ -109,6 +109,12 @@ namespace VH.Tests
 				Assert.True(Visualizer());
 				Assert.Equal(ZendaNor.PhysicalInput.GamepadStyle.Xbox, TestUtil.Get<ZendaNor.PhysicalInput.GamepadStyle>(Visualizer(), "style"));
 				Assert.False(TestUtil.Get<GameObject>(changer, "VRInputVisuals").activeSelf);
+				// A press on the pad shows on its visualizer, in the Xbox art.
+				Input.SetKey(KeyCode.JoystickButton0, true);
+				Engine.Step();
+				Assert.True(TestUtil.Get<GameObject[]>(Visualizer(), "styleVisuals")[(int)ZendaNor.PhysicalInput.GamepadStyle.Xbox].activeSelf);
+				Assert.Equal(ZanyCat.InputVisualizer.InputVisualColorHandler.Colors.ButtonDownColor, TestUtil.Get<Image[]>(Visualizer(), "buttonImages")[0].color);
+				Input.SetKey(KeyCode.JoystickButton0, false);
 				var sim = Object.FindAnyObjectByType<InputSimulator>(FindObjectsInactive.Include).gameObject;
 				Assert.False(sim.activeSelf);
 

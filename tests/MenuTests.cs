@@ -67,30 +67,29 @@ namespace VH.Tests
 			{
 				Host.Scene.Start();
 				Engine.Step();
-				var g = new GameObject("MoreOptions");
-				var toggle = g.AddComponent<Toggle>();
-				var expand = g.AddComponent<ExpandToggle>();
-				(expand.rect, expand.expandHeight, expand.collapseHeight, expand.expandContent) = ((RectTransform)g.transform, 300, 40, new GameObject("Content"));
-				(expand.toggleImage, expand.plusSprite, expand.minusSprite) = (g.AddComponent<Image>(), new Sprite(), new Sprite());
+				SettingsUIController.SetRootMenu(TopLevelMenu.General);
 				Engine.Step();
-				Assert.Equal((40f, false, expand.plusSprite), (expand.rect.sizeDelta.y, expand.expandContent.activeSelf, expand.toggleImage.sprite));
-				toggle.isOn = true;
-				Assert.Equal((300f, true, expand.minusSprite), (expand.rect.sizeDelta.y, expand.expandContent.activeSelf, expand.toggleImage.sprite));
+				var expand = Find<ExpandToggle>();
+				Assert.Equal((55f, false, expand.plusSprite), (expand.rect.sizeDelta.y, expand.expandContent.activeSelf, expand.toggleImage.sprite));
+				expand.GetComponent<Toggle>().isOn = true;
+				Assert.Equal((265f, true, expand.minusSprite), (expand.rect.sizeDelta.y, expand.expandContent.activeSelf, expand.toggleImage.sprite));
 
 				SettingsUIController.SetRootMenu(TopLevelMenu.OSC);
 				var reset = Object.FindAnyObjectByType<ConfirmReset>();
 				GameObject button = Get<GameObject>(reset, "resetBtnObj"), confirm = Get<GameObject>(reset, "resetConfirmObj");
+				var choices = confirm.GetComponentsInChildren<Button>(true);
+				Assert.Equal((true, false), (button.activeSelf, confirm.activeSelf));
 				string config = SavePath.Path + "OSC/osc_config.txt";
 				File.Delete(config);
-				reset.ResetBtnPressed();
-				var choices = confirm.GetComponentsInChildren<Button>();
+				button.GetComponent<Button>().onClick.Invoke();
 				Assert.Equal((false, true, 2), (button.activeSelf, confirm.activeSelf, choices.Count(b => !b.interactable)));
 				Engine.Advance(1.1f);
 				Assert.All(choices, b => Assert.True(b.interactable));
-				reset.ResetConfirm(false);
+				choices[1].onClick.Invoke();
 				Assert.Equal((true, false, false), (button.activeSelf, confirm.activeSelf, File.Exists(config)));
-				reset.ResetBtnPressed();
-				reset.ResetConfirm(true);
+				button.GetComponent<Button>().onClick.Invoke();
+				Engine.Advance(1.1f);
+				choices[0].onClick.Invoke();
 				Assert.Equal((false, false, true, true), (button.activeSelf, confirm.activeSelf, Get<GameObject>(reset, "resetConfimedObj").activeSelf, File.Exists(config)));
 
 				var stepper = Get<Stepper>(Object.FindAnyObjectByType<VhOscMenuUI>(), "getTitleFromStepper");

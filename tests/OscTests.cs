@@ -212,6 +212,11 @@ namespace VH.Tests
 				Assert.False(indicator.activeSelf);
 				Menu.EnableParamToggled(true);
 				Assert.True(indicator.activeSelf);
+				// The OSC page's third tab lists the parameters, the one with an empty name disabled.
+				SettingsUIController.SetRootMenu(TopLevelMenu.OSC);
+				var tabs = Get<System.Collections.Generic.Dictionary<TopLevelMenu, SwitchMenu>>(typeof(SwitchMenu), "instances_")[TopLevelMenu.OSC];
+				Get<GameObject[]>(tabs, "MenuTabButtons")[2].GetComponent<Button>().onClick.Invoke();
+				Assert.True(Get<Text>(Menu, "aviParamNameText").text.Contains("1 parameter is disabled"));
 				Engine.Step();
 				float refreshed = Time.realtimeSinceStartup;
 				Assert.Null(File.ReadAllLines(SavePath.Path + "console.log").FirstOrDefault(l => l.Contains("Failed to send")));

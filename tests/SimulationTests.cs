@@ -123,7 +123,21 @@ namespace VH.Tests
 				d.trackpad_up.SetState(LeftHand, false);
 				Engine.Step();
 				Assert.Empty(KeyboardSimulator.KeysDown);
+
+				// With "don't reset states" on, a held key stays through the set change, also after the next start.
+				Get<Toggle>(HandheldSettings.Instance, "dontResetStatesToggle").isOn = true;
+				d.primary_button.SetState(LeftHand, true);
+				Engine.Step();
+				d.grip_button.SetState(LeftHand, true);
+				Engine.Step();
+				Assert.Equal(VirtualKeyCode.VK_A, Assert.Single(KeyboardSimulator.KeysDown));
 			});
+			Isolated.Run(() =>
+			{
+				Host.Scene.Start();
+				Engine.Step();
+				Assert.False(Get<bool>(Get<InputSimulator>(HandheldSettings.Instance, "inputSim"), "doResetStates"));
+			}, keepSaveFolder: true);
 		}
 
 		[Fact]

@@ -73,24 +73,34 @@ namespace VH.Host
 			Set(Get<HandheldOverlaysHandler>(), "_topOverlay", top);
 
 			// The handheld, shown and hidden by the manager, the tracking and the input simulator; the
-			// input simulator sits under it, so it runs only while the handheld is shown.
+			// input simulator sits under it, so it runs only while the handheld is shown. The tracking
+			// places its container, which holds the overlays' container that takes the scale and tilt.
 			var handheld = new GameObject("Handheld");
 			Get<InputSimulator>().transform.SetParent(handheld.transform, false);
 			Set(Get<HandheldManager>(), "handheldObject", handheld);
 			Set(Get<TrackingController>(), "handheld", handheld);
 			Set(Get<InputSimulator>(), "handheld", handheld);
+			var container = Child(handheld.transform, "HandheldContainerA");
+			var overlays = Child(container.transform, "Overlays");
+			main.transform.SetParent(overlays.transform, false);
+			top.transform.SetParent(overlays.transform, false);
+			Set(Get<TrackingController>(), "handheldContainerA", container.transform);
+			Set(Get<HandheldOverlaysHandler>(), "_overlaysContainer", overlays.transform);
 
-			// The tracked-device handler, and the stabilizer that follows the tracker.
-			var handler = new GameObject("Handler").AddComponent<Unity_SteamVR_Handler>();
-			Set(settings, "Handler", handler.gameObject);
-			Set(Get<TrackingController>(), "handler", handler);
+			// The stabilizer that follows the tracker. Each tracked pose carries its offset; the head's
+			// sits on its look point (HMD distance ahead).
 			Set(Get<TrackingController>(), "stabilizer", new GameObject("Stabilizer").AddComponent<XRTransformStabilizer>().transform);
-			// Each tracked pose carries its offset; the head's sits on its look point (HMD distance ahead).
 			foreach (var chain in new[] { "hmdBase hmdLook hmdOffset", "leftHandTracker leftHandOffset", "rightHandTracker rightHandOffset", "bothHands bothHandsOffset", "customTracker customOffset" })
 			{
 				Component parent = Get<TrackingController>();
 				foreach (var f in chain.Split(' ')) Set(Get<TrackingController>(), f, parent = Child(parent, f).transform);
 			}
+			// The tracked-device handler places the head, the hands and the custom tracker on their devices.
+			var handler = new GameObject("Handler").AddComponent<Unity_SteamVR_Handler>();
+			Set(settings, "Handler", handler.gameObject);
+			Set(Get<TrackingController>(), "handler", handler);
+			(handler.hmd, handler.leftHand, handler.rightHand, handler.custom) = (Tracker("hmdBase"), Tracker("leftHandTracker"), Tracker("rightHandTracker"), Tracker("customTracker"));
+			Transform Tracker(string field) => (Transform)typeof(TrackingController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Get<TrackingController>());
 
 			// The root menu (ParentMenu Root) switches the top-level pages, one per TopLevelMenu id; the
 			// OSC page has its own tabs, the avatar parameter list on the third.
@@ -226,7 +236,9 @@ namespace VH.Host
 				["inputPriority"] = (0, 33554431, true, null), ["stickMultiplier"] = (0.1f, 5, false, null), ["fpsPreset"] = (1, 5, true, null),
 				["vrResolutionScale"] = (0.1f, 1, false, null), ["overlayResolutionScale"] = (0.25f, 2, false, null), ["numOfTaps"] = (1, 5, true, "Default"),
 				["tapTimeout"] = (0.2f, 3, false, "Seconds"), ["tapColSize"] = (0.01f, 0.3f, false, "Centimeters"), ["exitSphereSize"] = (0, 1, false, "PlusPercent"),
-				["desktopWinScale"] = (0.5f, 2, false, "Percent"),
+				["desktopWinScale"] = (0.5f, 2, false, "Percent"), ["angleStabilization"] = (0, 45, false, null), ["positionStabilization"] = (0, 1, false, "Meters"),
+				["handheldScale"] = (0.1f, 5, false, null), ["handheldAngle"] = (0, 180, false, null), ["xPosOffset"] = (-1, 1, false, "Meters"),
+				["yPosOffset"] = (-1, 1, false, "Meters"), ["zPosOffset"] = (-1, 1, false, "Meters"), ["hmdDistance"] = (0.1f, 5, false, "Meters"),
 			};
 			(float min, float max, bool whole, string label) Range(string n) => ranges.TryGetValue(n, out var r) ? r : (0, 1, false, n.StartsWith("vol") ? "Percent" : "Default");
 			Slider NewSlider(Component owner, string field, string n)
@@ -267,7 +279,7 @@ namespace VH.Host
 			foreach (var c in UnityEngine.Object.FindObjectsByType<MonoBehaviour>(FindObjectsInactive.Include, FindObjectsSortMode.None))
 				foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Where(f => f.FieldType == typeof(AdvancedSlider) && f.GetValue(c) == null))
 				{
-					string n = f.Name == "enterSphereSizeAS" ? "tapColSize" : f.Name.Replace("AS", "");
+					string n = f.Name == "enterSphereSizeAS" ? "tapColSize" : System.Text.RegularExpressions.Regex.Replace(f.Name, "^_|(AS|Slider)$", "");
 					var a = Child(c, f.Name).AddComponent<AdvancedSlider>();
 					var s = NewSlider(a, "Slider", n);
 					s.onValueChanged.AddListener(a.ValueChanged);
@@ -279,21 +291,27 @@ namespace VH.Host
 					Set(c, f.Name, a);
 				}
 
-			// The tap spheres: TapControllers' trigger and the other controller's sphere, both at the enter
-			// size; the tap setting switches TapControllers' on and off.
+			// The tap spheres: TapControllers' trigger on the left hand and the other sphere on the right,
+			// both at the enter size; the tap setting switches TapControllers' on and off.
 			var tap = Get<TapControllers>();
-			var otherSphere = new GameObject("OtherTapSphere").AddComponent<Collider>();
+			var otherSphere = Child(Tracker("rightHandTracker"), "OtherTapSphere", typeof(Collider)).GetComponent<Collider>();
+			tap.transform.SetParent(Tracker("leftHandTracker"), false);
 			tap.gameObject.AddComponent<Collider>().isTrigger = true;
 			tap.transform.localScale = otherSphere.transform.localScale = Vector3.one * 0.085f;
 			Set(tap, "otherSphere", otherSphere.transform);
 			Set(settings, "tapSphereObj", tap.gameObject);
 
 			// The screen quads: desktop (uDesktopDuplication) and window (uWindowCapture) textures
-			// for each eye, and the texts shown while there is no source.
+			// under each eye's screen, and the texts shown while there is no source.
 			foreach (var s in new[] { "main", "top" })
 			{
-				foreach (var q in new[] { "UddQuadL", "UddQuadR", "UwcQuadL", "UwcQuadR" })
-					Set(screens, s + q, Child(screens, s + q, typeof(MeshRenderer), q.StartsWith("Udd") ? typeof(uDesktopDuplication.Texture) : typeof(uWindowCapture.UwcWindowTexture)));
+				foreach (var eye in new[] { "L", "R" })
+				{
+					var screen = Child(screens, s + "Screen" + eye);
+					Set(screens, s + "Screen" + eye, screen);
+					foreach (var q in new[] { "UddQuad", "UwcQuad" })
+						Set(screens, s + q + eye, Child(screen.transform, s + q + eye, typeof(MeshRenderer), q == "UddQuad" ? typeof(uDesktopDuplication.Texture) : typeof(uWindowCapture.UwcWindowTexture)));
+				}
 				Set(screens, s + "NoSource", Child(screens, s + "NoSource", typeof(Text)));
 			}
 			// A custom ratio turns the Custom aspect toggle on, which selects the custom aspect mode.

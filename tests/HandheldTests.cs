@@ -26,6 +26,9 @@ namespace VH.Tests
 				Assert.False(HandheldManager.HandheldEnabled);
 				Engine.Step();
 				Assert.True(HandheldManager.HandheldEnabled);
+				Engine.Step();
+				ulong handle = 0;
+				Assert.Equal(EVROverlayError.None, OpenVR.Overlay.FindOverlay("virtual_handheld_main", ref handle));
 
 				var manager = HandheldManager.Instance;
 				Assert.Equal("Toggle Handheld Off", Get<Text>(manager, "toggleHandheldBtnTxt").text);
@@ -45,6 +48,7 @@ namespace VH.Tests
 				Engine.Step();
 				Assert.False(HandheldManager.HandheldEnabled);
 				Assert.Equal("handheldDisableClip", SoundManager.Instance.GetComponent<AudioSource>().clip.name);
+				Assert.All(new[] { "virtual_handheld_main", "virtual_handheld_top" }, key => Assert.Equal(EVROverlayError.UnknownOverlay, OpenVR.Overlay.FindOverlay(key, ref handle)));
 
 				Press(SteamVR_Actions.actions.handheld_settings);
 				Engine.Step();
@@ -59,16 +63,14 @@ namespace VH.Tests
 			{
 				Host.Scene.Start();
 				Engine.Advance(1.5f);
-				var other = Get<Transform>(TapControllers.Instance, "otherSphere");
+				// The right controller (device 2) moves to the left one and back.
 				void Tap()
 				{
-					other.position = new Vector3(0.05f, 0, 0);
-					Engine.Step();
-					other.position = new Vector3(0.5f, 0, 0);
-					Engine.Step();
+					VRRuntime.SetPose(2, new Vector3(-0.2f, 1.1f, 0.3f), Quaternion.identity);
+					Engine.Step(2);
+					VRRuntime.SetPose(2, new Vector3(0.25f, 1.1f, 0.3f), Quaternion.identity);
+					Engine.Step(2);
 				}
-				other.position = new Vector3(0.5f, 0, 0);
-				Engine.Step();
 				Tap();
 				var tapSource = Get<AudioSource>(SoundManager.Instance, "tapControllersSrc");
 				Assert.Equal("controllerTapClip", tapSource.clip.name);

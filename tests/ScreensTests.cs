@@ -87,6 +87,9 @@ namespace VH.Tests
 
 				screens.ToggledScreenEnabled(false);
 				Assert.False(Get<Unity_Overlay>(screens, "topOverlay").gameObject.activeSelf);
+				screens.SetEditingScreen((int)Screens.Main);
+				screens.ToggledScreenEnabled(false);
+				Assert.False(Get<GameObject>(screens, "mainUddQuadL").activeInHierarchy || Get<GameObject>(screens, "mainUwcQuadR").activeInHierarchy);
 			});
 		}
 
@@ -158,6 +161,7 @@ namespace VH.Tests
 
 				screens.ToggledMode3DSBS(true);
 				Assert.True(overlay.sideBySide);
+				Assert.Equal(-10.4f, quad.position.x, 3);
 				Assert.Equal(new Vector2(0.28125f, 1), right.mainTextureScale);
 				Assert.Equal(new Vector2(0.609375f, 0), right.mainTextureOffset);
 				Assert.Equal(new Vector2(0.109375f, 0), left.mainTextureOffset);
@@ -167,7 +171,7 @@ namespace VH.Tests
 
 				screens.ToggledAspectAuto(true);
 				scale(21.333f, 9);
-				Assert.Equal(0.75f, Get<GameObject>(screens, "mainScreenL").transform.localScale.x, 3);
+				Assert.Equal(16, quad.lossyScale.x, 3);
 				screens.SetScreenRatio("0:9");
 				screens.ChangeRatioWBy(99);
 				Assert.Equal("4", Get<Text>(screens, "ratioWNumLbl").text);

@@ -1,8 +1,10 @@
-// Stand-in for the VR runtime (SteamVR/OpenVR): a simulated runtime, not a driver. Its devices,
-// overlays, settings and requests are kept in VRRuntime, where a test or the start drives and reads them.
+// Stand-in for the VR runtime (SteamVR/OpenVR): a simulated runtime, not a driver. Its devices (with
+// their poses), overlays, settings and requests are kept in VRRuntime, where a test or the start drives
+// and reads them.
 using System;
 using System.Collections.Generic;
 using System.Text;
+using UnityEngine;
 
 namespace Valve.VR
 {
@@ -116,6 +118,8 @@ namespace Valve.VR
             public ETrackedControllerRole role;
             public string controllerType;
             public bool connected = true;
+            public Vector3 position;
+            public Quaternion rotation = Quaternion.identity;
         }
 
         internal static readonly Device[] devices = new Device[OpenVR.k_unMaxTrackedDeviceCount];
@@ -141,10 +145,14 @@ namespace Valve.VR
         }
 
         // The app hears of it (SteamVR_Events.DeviceConnected) on the next frame after SteamVR.Initialize.
+        // It starts where a standing user holds it: the head at 1.7 m, the hands apart in front of it.
         public static uint ConnectDevice(ETrackedDeviceClass cls, ETrackedControllerRole role = ETrackedControllerRole.Invalid, string controllerType = null)
         {
             int i = Array.IndexOf(devices, null);
-            devices[i] = new Device { cls = cls, role = role, controllerType = controllerType };
+            var position = cls == ETrackedDeviceClass.HMD ? new Vector3(0, 1.7f, 0)
+                : role == ETrackedControllerRole.LeftHand ? new Vector3(-0.25f, 1.1f, 0.3f)
+                : role == ETrackedControllerRole.RightHand ? new Vector3(0.25f, 1.1f, 0.3f) : Vector3.zero;
+            devices[i] = new Device { cls = cls, role = role, controllerType = controllerType, position = position };
             if (initialized) events.Enqueue((i, true));
             return (uint)i;
         }
@@ -154,6 +162,17 @@ namespace Valve.VR
         {
             devices[index].connected = false;
             if (initialized) events.Enqueue(((int)index, false));
+        }
+
+        // Moves a device, as its user would.
+        public static void SetPose(uint index, Vector3 position, Quaternion rotation) => (devices[index].position, devices[index].rotation) = (position, rotation);
+
+        // The pose of a connected device; false for a slot without one.
+        internal static bool TryGetPose(uint index, out Vector3 position, out Quaternion rotation)
+        {
+            var d = index < OpenVR.k_unMaxTrackedDeviceCount ? devices[index] : null;
+            (position, rotation) = d != null ? (d.position, d.rotation) : (Vector3.zero, Quaternion.identity);
+            return d != null && d.connected;
         }
 
         public static ulong RegisterOverlay(string key) => overlays[key] = ++nextOverlay;

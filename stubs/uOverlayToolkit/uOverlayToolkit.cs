@@ -1,7 +1,8 @@
 // Stand-in for the SteamVR overlay plug-in (uOverlayToolkit): an overlay component that registers
 // its key with the simulated VR runtime while enabled, is visible while the dashboard shows it, and
-// keeps the scale, 3D mode and resolution it is given; a tracked-device handler that keeps its
-// custom tracker. Nothing is rendered.
+// keeps the scale, 3D mode and resolution it is given; a tracked-device handler that each frame places
+// the head, hand and custom tracker transforms it is given on the poses of those devices. Nothing is
+// rendered.
 using System;
 using UnityEngine;
 using Valve.VR;
@@ -63,6 +64,24 @@ public class Unity_Overlay : MonoBehaviour
 public class Unity_SteamVR_Handler : MonoBehaviour
 {
 	public uint customTracker;
+	public Transform hmd, leftHand, rightHand, custom;
 
 	public void SetCustomTracker(uint index) => customTracker = index;
+
+	// A device that is not connected leaves its transform where it was.
+	void Update()
+	{
+		if (OpenVR.System == null) return;
+		uint head = 0;
+		while (head < OpenVR.k_unMaxTrackedDeviceCount && OpenVR.System.GetTrackedDeviceClass(head) != ETrackedDeviceClass.HMD) head++;
+		Place(hmd, head);
+		Place(leftHand, OpenVR.System.GetTrackedDeviceIndexForControllerRole(ETrackedControllerRole.LeftHand));
+		Place(rightHand, OpenVR.System.GetTrackedDeviceIndexForControllerRole(ETrackedControllerRole.RightHand));
+		Place(custom, customTracker);
+	}
+
+	static void Place(Transform t, uint device)
+	{
+		if (t && VRRuntime.TryGetPose(device, out Vector3 position, out Quaternion rotation)) (t.position, t.rotation) = (position, rotation);
+	}
 }

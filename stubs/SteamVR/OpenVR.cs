@@ -27,7 +27,7 @@ namespace Valve.VR
 
     public class CVRSystem
     {
-        static VRRuntime.Device At(uint index) => index < OpenVR.k_unMaxTrackedDeviceCount ? VRRuntime.devices[index] : null;
+        internal static VRRuntime.Device At(uint index) => index < OpenVR.k_unMaxTrackedDeviceCount ? VRRuntime.devices[index] : null;
 
         public ETrackedDeviceClass GetTrackedDeviceClass(uint index) => At(index)?.cls ?? ETrackedDeviceClass.Invalid;
 
@@ -166,14 +166,6 @@ namespace Valve.VR
 
         // Moves a device, as its user would.
         public static void SetPose(uint index, Vector3 position, Quaternion rotation) => (devices[index].position, devices[index].rotation) = (position, rotation);
-
-        // The pose of a connected device; false for a slot without one.
-        internal static bool TryGetPose(uint index, out Vector3 position, out Quaternion rotation)
-        {
-            var d = index < OpenVR.k_unMaxTrackedDeviceCount ? devices[index] : null;
-            (position, rotation) = d != null ? (d.position, d.rotation) : (Vector3.zero, Quaternion.identity);
-            return d != null && d.connected;
-        }
 
         public static ulong RegisterOverlay(string key) => overlays[key] = ++nextOverlay;
 

@@ -82,6 +82,6 @@ public class Unity_SteamVR_Handler : MonoBehaviour
 
 	static void Place(Transform t, uint device)
 	{
-		if (t && VRRuntime.TryGetPose(device, out Vector3 position, out Quaternion rotation)) (t.position, t.rotation) = (position, rotation);
+		if (t && CVRSystem.At(device) is VRRuntime.Device d && d.connected) (t.position, t.rotation) = (d.position, d.rotation);
 	}
 }

@@ -10,9 +10,13 @@ namespace VH
 
         void Awake()
         {
-            // Subscribing happens in Awake so no change is missed. There is no matching
-            // unsubscribe.
+            // Subscribing happens in Awake so no change is missed.
             InputModeHandler.OnInputModeChanged += OnInputModeChanged;
+        }
+
+        void OnDestroy()
+        {
+            InputModeHandler.OnInputModeChanged -= OnInputModeChanged;
         }
 
         void Start()

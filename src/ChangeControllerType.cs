@@ -186,7 +186,7 @@ namespace VH
                     allLayoutL.SetActive(unknown);
                     triggerGripL.SetActive(triggers);
                     primarySecondaryL.SetActive(face);
-                    menuButtonL.SetActive(system);
+                    menuButtonL.SetActive(menu);
                     stickClickL.SetActive(stickClick);
                     joystickL.SetActive(stick);
                     thumbrestL.SetActive(thumbrest);

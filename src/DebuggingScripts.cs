@@ -21,6 +21,11 @@ namespace VH
             Application.logMessageReceived += HandleLog;
         }
 
+        void OnDestroy()
+        {
+            Application.logMessageReceived -= HandleLog;
+        }
+
         private void HandleLog(string logString, string stackTrace, LogType type)
         {
             // process message
@@ -52,7 +57,7 @@ namespace VH
             }
             foreach (var newLayout in textDisplays)
             {
-                if (newLayout == null) return;
+                if (newLayout == null) continue;
                 newLayout.text = fullMsg;
             }
         }

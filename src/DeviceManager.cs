@@ -278,7 +278,7 @@ namespace VH
 		{
 			ETrackedPropertyError error = ETrackedPropertyError.TrackedProp_Success;
 
-			StringBuilder sb = new StringBuilder(32);
+			StringBuilder sb = new StringBuilder(255);
             OpenVR.System.GetStringTrackedDeviceProperty(index, ETrackedDeviceProperty.Prop_ControllerType_String, sb, 255u, ref error);
 			if (error != ETrackedPropertyError.TrackedProp_Success)
 			{

@@ -33,6 +33,12 @@ namespace VH
             TrackingSettings.OnSetHandheldAngle += OnSetHandheldAngle;
         }
 
+        private void OnDestroy()
+        {
+            TrackingSettings.OnSetHandheldScale -= OnSetHandheldScale;
+            TrackingSettings.OnSetHandheldAngle -= OnSetHandheldAngle;
+        }
+
         private void OnSetHandheldScale(float value)
         {
             SetHandheldOverlayScale(value);

@@ -533,10 +533,12 @@ namespace VH
 				case BindingsMenuAction.LoadBindings:
 					inputSim.LoadFromJson(profileNum);
 					inputSim.AutoSave();
+					SetBindingsPage(bindingsPage);
 					break;
 
 				case BindingsMenuAction.LoadPreset:
 					LoadPreset();
+					SetBindingsPage(bindingsPage);
 					break;
 
 				case BindingsMenuAction.TestGamepad:

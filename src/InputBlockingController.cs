@@ -135,9 +135,11 @@ namespace VH
 
 		public void SetDoBlockInputs(bool state)
 		{
-			// Only stores the flag; current blocking is not changed until the next
-			// SetBlockingState call.
+			// Turning blocking off releases a block in effect; turning it on blocks again while
+			// the handheld is shown.
+			if (!state) SetBlockingState(false);
 			doBlockInputs = state;
+			if (state) SetBlockingState(HandheldManager.HandheldEnabled);
 		}
 
 		public bool GetDoInputBlocking()
@@ -150,7 +152,7 @@ namespace VH
 		public void SetDashboardDetection(bool state)
         {
 			doDashboardDetection = state;
-			blockingIndicator.sprite = doDashboardDetection ? blockingPausedSprite : blockingUnknownSprite;
+			UpdateBlockingIcon();
 		}
 
 		public bool IsDashboardDetected

@@ -378,8 +378,7 @@ namespace VH
 
         /// <summary>
         /// Centres every axis of the connected pad. The Xbox centre is 0 and the DS4 centre is
-        /// 0x80, because DS4 stick axes are unsigned bytes. Only one pad type is written, and Xbox
-        /// is checked first.
+        /// 0x80, because DS4 stick axes are unsigned bytes. Only the connected pad type is written.
         /// </summary>
         private void FullResetAnalog()
         {
@@ -388,7 +387,7 @@ namespace VH
                 return;
             }
 
-            if (xbox != null)
+            if (ConnectedGamepadType == SimGamepadType.Xbox360 && xbox != null)
             {
                 xbox.SetSliderValue(Xbox360Slider.LeftTrigger, (byte)0);
                 xbox.SetSliderValue(Xbox360Slider.RightTrigger, (byte)0);
@@ -397,7 +396,7 @@ namespace VH
                 xbox.SetAxisValue(Xbox360Axis.RightThumbX, (short)0);
                 xbox.SetAxisValue(Xbox360Axis.RightThumbY, (short)0);
             }
-            else if (ds4 != null)
+            else if (ConnectedGamepadType == SimGamepadType.DualShock4 && ds4 != null)
             {
                 ds4.SetSliderValue(DualShock4Slider.LeftTrigger, (byte)0);
                 ds4.SetSliderValue(DualShock4Slider.RightTrigger, (byte)0);

@@ -184,6 +184,8 @@ namespace VH
             // A scale of 0.5 becomes 50 and is shown as "50%", with N0 rounding to a whole number.
             float valText = vrResolutionScale * 100;
 
+            // A manager created in code has no label to fill.
+            if (resolutionScaleValTxt == null) return;
             resolutionScaleValTxt.text = $"{valText:N0}%";
         }
     }

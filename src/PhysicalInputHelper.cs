@@ -29,6 +29,12 @@ namespace VH
             InputModeHandler.OnInputModeChanged += OnInputModeChanged;
         }
 
+        private void OnDestroy()
+        {
+            PhysicalInputManager.OnGamepadChanged -= OnGamepadChanged;
+            InputModeHandler.OnInputModeChanged -= OnInputModeChanged;
+        }
+
         private void OnGamepadChanged(PhysicalGamepad gamepad)
         {
             UpdateTexts();

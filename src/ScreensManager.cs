@@ -1786,8 +1786,9 @@ public class ScreensManager : MonoBehaviour
             screenDict.TryGetValue(VH.Screens.Main, out ScreensData main);
             screenDict.TryGetValue(VH.Screens.Top, out ScreensData top);
 
-            // Both screens are stored as pretty JSON joined by '$'. AutoLoad splits on '$', so a
-            // '$' inside a saved string, such as a title, would break loading.
+            // Both screens are stored as pretty JSON joined by '$'. AutoLoad splits at the '$' after
+            // the first object's closing brace, so a '$' inside a saved string, such as a title,
+            // stays in place.
             VH.FileSystem.WriteAllText(path + "ScreensAutoSave.opo", JsonUtility.ToJson(main, true) + "$" + JsonUtility.ToJson(top, true));
 
             VH.DebugUtilities.Log("Screens Settings Saved!");
@@ -1830,7 +1831,11 @@ public class ScreensManager : MonoBehaviour
                 return;
             }
 
-            string[] data = VH.FileSystem.ReadAllText(path).Split('$');
+            // Pretty JSON puts the first object's closing brace at a line start, where no string
+            // can be, so "\n}$" marks the separator.
+            string text = VH.FileSystem.ReadAllText(path);
+            int split = text.IndexOf("\n}$") + 2;
+            string[] data = { text.Substring(0, split), text.Substring(split + 1) };
 
             ScreensData main = JsonUtility.FromJson<ScreensData>(data[0]);
             LoadScreenData(VH.Screens.Main, main);

@@ -79,6 +79,7 @@ namespace VH
         {
             tapCount = 0;
             exitMode = false;
+            transform.localScale = new Vector3(enterSphereSize, enterSphereSize, enterSphereSize);
 
             if (silent)
             {

@@ -70,6 +70,14 @@ namespace VH
             TrackingSettings.OnSetHandheldScale += OnSetHandheldScale;
         }
 
+        private void OnDestroy()
+        {
+            TrackingSettings.OnSetTrackerMode -= OnSetTrackerMode;
+            TrackingSettings.OnSetAngleStabilization -= OnSetAngleStabilization;
+            TrackingSettings.OnSetPositionStabilization -= OnSetPositionStabilization;
+            TrackingSettings.OnSetHandheldScale -= OnSetHandheldScale;
+        }
+
         public void LoadFromData(TrackingSettingsData data)
         {
             // When stabilizing is off this applies the stored tracker mode before ChangeTracker

@@ -12,6 +12,11 @@ namespace VH
 			InputModeHandler.OnInputModeChanged += OnInputModeChanged;
 		}
 
+		void OnDestroy()
+		{
+			InputModeHandler.OnInputModeChanged -= OnInputModeChanged;
+		}
+
 		void OnInputModeChanged(InputMode mode)
 		{
 			DebugUtilities.Log($"TrackingProfileHandler received OnInputModeChanged: {mode}");

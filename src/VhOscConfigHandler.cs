@@ -47,9 +47,9 @@ this is where u            |、˜〵
 
             // The file is rewritten right after reading, so fields missing from the user's file
             // are written out with their defaults. If the JSON failed to load, the data is still
-            // null, and JsonUtility.ToJson is then given null.
+            // null and the user's file is left as it is.
             LoadJsonData(configPath);
-            RecreateConfigFile(configPath);
+            if (oscConfigData_ != null) { RecreateConfigFile(configPath); }
         }
 
         private static string GetOscConfigPath()

@@ -204,9 +204,10 @@ namespace VH
 
 			while (true)
 			{
-				// Sends every value again on each pass, even when nothing changed, and does not
-				// check CanSetAviParams.
-				RefreshAllParams();
+				// Sends every value again on each pass, even when nothing changed, while sending is
+				// allowed.
+				if (VhOscManager.CanSetAviParams)
+					RefreshAllParams();
 
 				yield return new WaitForSecondsRealtime(loopTime);
 			}

@@ -9,10 +9,11 @@ namespace VH
         public static System.Drawing.Icon ConvertTextureToIcon(Texture2D iconTexture)
         {
             // The texture is encoded to PNG so that System.Drawing can decode it into a Bitmap,
-            // and the handle becomes the tray icon.
-            var ms = new MemoryStream(iconTexture.EncodeToPNG());
+            // and the handle becomes the tray icon; the Bitmap is not needed after that.
+            using var ms = new MemoryStream(iconTexture.EncodeToPNG());
             ms.Seek(0, SeekOrigin.Begin);
-            return System.Drawing.Icon.FromHandle(new System.Drawing.Bitmap(ms).GetHicon());
+            using var bitmap = new System.Drawing.Bitmap(ms);
+            return System.Drawing.Icon.FromHandle(bitmap.GetHicon());
         }
     }
 }

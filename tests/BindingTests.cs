@@ -106,6 +106,12 @@ namespace VH.Tests
 					settings.ConfirmAction(true);
 					Assert.Equal("Preset Loaded!", status.text);
 					Assert.Equal(("Xbox A", "RT*"), (Label("rightControllerTexts", 0), Label("rightControllerTexts", 2)));
+					// Confirming the load of a profile that doesn't exist closes the prompt too.
+					settings.ChangeSelectedProfile(1);
+					settings.AskBindingsMenuAction(HandheldSettings.BindingsMenuAction.LoadBindings);
+					settings.ConfirmAction(true);
+					Assert.Equal("Binding not found!", status.text);
+					Assert.False(Get<GameObject>(settings, "confirmActionObj").activeSelf);
 					File.Delete(SavePath.Path + "Bindings/BindingsProfile3.uwu");
 				});
 				Isolated.Run(() =>

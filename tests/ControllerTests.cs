@@ -45,6 +45,12 @@ namespace VH.Tests
 				Engine.Step();
 				Assert.True(System.Array.Exists(IssueResolver.Instance.GetComponentsInChildren<IssueResolverItem>(), i => i.messageText.text.Contains("\"Gamepad Support\" Add-On")));
 				Assert.Equal(Handedness.Both, DeviceManager.Instance.UserHandedness);
+
+				// The HP layout has no menu button, on either hand.
+				VRRuntime.DisconnectDevice(1);
+				VRRuntime.ConnectDevice(ETrackedDeviceClass.Controller, ETrackedControllerRole.LeftHand, "hpmotioncontroller");
+				Engine.Advance(1.5f);
+				Assert.True(Shown("winmrG2LayoutL") && !Shown("menuButtonL"));
 			});
 		}
 
@@ -76,8 +82,14 @@ namespace VH.Tests
 				Assert.Equal(0, set.ReadRawSetPriority(SteamVR_Input_Sources.Any));
 
 				// With blocking turned off in the settings, showing the handheld blocks nothing.
-				TestUtil.Get<Toggle>(HandheldSettings.Instance, "blockInputsToggle").isOn = false;
+				var blockInputs = TestUtil.Get<Toggle>(HandheldSettings.Instance, "blockInputsToggle");
+				blockInputs.isOn = false;
 				HandheldManager.Instance.ToggleHandheld();
+				Assert.Equal(0, set.ReadRawSetPriority(SteamVR_Input_Sources.Any));
+				// Turned on and off while the handheld is shown, blocking follows at once.
+				blockInputs.isOn = true;
+				Assert.Equal(30000000, set.ReadRawSetPriority(SteamVR_Input_Sources.Any));
+				blockInputs.isOn = false;
 				Assert.Equal(0, set.ReadRawSetPriority(SteamVR_Input_Sources.Any));
 			});
 		}
@@ -137,6 +149,18 @@ namespace VH.Tests
 				Engine.Step();
 				Assert.Equal(InputMode.Virtual, InputModeHandler.ActiveInputMode);
 				Assert.True(sim.activeSelf && !Visualizer());
+
+				// Once the bindings page's switcher and the visualizer changer are gone, as on a
+				// scene unload, a mode change no longer reaches them.
+				var switcher = Object.FindAnyObjectByType<BindingsMenuSwitcher>(FindObjectsInactive.Include);
+				var virtualBindings = TestUtil.Get<GameObject>(switcher, "virtualInputBindingsUI");
+				Object.Destroy(switcher);
+				Object.Destroy(changer);
+				Engine.Step();
+				Input.SetJoystickName(0, "Xbox Wireless Controller");
+				Engine.Step();
+				Assert.Equal(InputMode.Physical, InputModeHandler.ActiveInputMode);
+				Assert.True(virtualBindings.activeSelf && TestUtil.Get<GameObject>(changer, "VRInputVisuals").activeSelf);
 			});
 		}
 	}

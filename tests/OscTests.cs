@@ -110,6 +110,15 @@ namespace VH.Tests
 				VhOscConfigHandler.ResetConfigFile();
 				Assert.Equal(DefaultConfig, File.ReadAllText(ConfigPath));
 			}, keepSaveFolder: true);
+			Isolated.Run(() =>
+			{
+				// A config with a JSON error is left as the user wrote it.
+				string broken = Header + "{\"SendPort\": 9001,";
+				File.WriteAllText(ConfigPath, broken);
+				Host.Scene.Start();
+				Engine.Step();
+				Assert.Equal(broken, File.ReadAllText(ConfigPath));
+			}, keepSaveFolder: true);
 		}
 
 		[Fact]
@@ -244,6 +253,8 @@ namespace VH.Tests
 				Assert.InRange(Time.realtimeSinceStartup - refreshed, 3f, 3.02f);
 				Assert.Equal(new[] { "Bindings_Profile ,i 3", "Color_Profile ,i 1", "Gamepad_Type ,i 2", "Screens_Main ,F", "Tracker_Mode ,i 3" }.Select(m => P + m), Read(udp, 5));
 
+				// Turned off in the frame the next refresh is due, nothing more goes out.
+				for (float due = Time.realtimeSinceStartup + 3; Time.realtimeSinceStartup + Engine.FrameTime < due;) Engine.Step();
 				Menu.EnableParamToggled(false);
 				Assert.False(indicator.activeSelf);
 				HandheldManager.Instance.ToggleHandheld();

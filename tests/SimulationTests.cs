@@ -169,6 +169,16 @@ namespace VH.Tests
 				Engine.Step(2);
 				Assert.Equal(DualShock4Button.Cross, Assert.Single(ds4.ButtonsDown));
 				Assert.Equal(DualShock4DPadDirection.North, ds4.DPad);
+				// Hiding the handheld releases the DualShock 4's trigger, not the unplugged Xbox pad's.
+				sim.SetButtonBeingBinded("rightTrigger");
+				sim.SetAnalogBinding("RTAxis");
+				SteamVR_Actions._default.trigger_analog.SetAxis(RightHand, 1);
+				Engine.Step();
+				Assert.NotEqual(0, ds4.Sliders[DualShock4Slider.RightTrigger]);
+				HandheldManager.Instance.ToggleHandheld();
+				Assert.Equal(0, ds4.Sliders[DualShock4Slider.RightTrigger]);
+				SteamVR_Actions._default.trigger_analog.SetAxis(RightHand, 0);
+				HandheldManager.Instance.ToggleHandheld();
 
 				// Choosing the Xbox layout disconnects the pad; the next gamepad press connects an Xbox pad.
 				Get<Toggle>(sim, "xboxLayoutToggle").isOn = true;

@@ -24,6 +24,11 @@ namespace VH.InputVisualizers
             InputModeHandler.OnInputModeChanged += OnInputModeChanged;
         }
 
+        void OnDestroy()
+        {
+            InputModeHandler.OnInputModeChanged -= OnInputModeChanged;
+        }
+
         void OnInputModeChanged(InputMode mode)
         {
             // Any other InputMode value leaves the visuals as they are.
@@ -77,9 +82,10 @@ namespace VH.InputVisualizers
             {
                 return;
             }
-            // Destroy takes effect at frame end. After that, Unity's == treats the field as null,
-            // so the next spawn makes a new visualizer.
+            // Destroy takes effect at frame end; the field is cleared now, so a spawn later in
+            // the same frame makes a new visualizer.
             Destroy(_gamepadVisualizer.gameObject);
+            _gamepadVisualizer = null;
         }
     }
 }
